@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+using UnityScript.Lang;
+
+[Serializable]
+public class ACStuntTrigger : MonoBehaviour
+{
+    public virtual void Start() { }
+
+    public virtual void Main() {}
+}

@@ -1,0 +1,50 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class Globals : MonoBehaviour
+{
+	[NonSerialized]
+	public static bool debug;
+
+	[NonSerialized]
+	public static bool useAdMob = true;
+
+	[NonSerialized]
+	public static bool initialisedAdMob;
+
+	[NonSerialized]
+	public static string androidDeveloperPortalPublicKey = "YOUR_ANDROID_LICENSE_PUBLIC_KEY";
+
+	/// <summary>
+	/// Scales against a 960x640 layout using the smaller ratio, so the interface always fits.
+	/// 1920x1080 gives 2.0 and 1.6875, and returns 1.6875.
+	/// </summary>
+	public static float getResolutionMultiplier()
+	{
+		float widthRatio = (float)Screen.width / (float)960;
+		float heightRatio = (float)Screen.height / (float)640;
+		return (!((double)widthRatio < (double)heightRatio)) ? heightRatio : widthRatio;
+	}
+
+	public static void initialiseMobclix()
+	{
+	}
+
+	public static void showAds()
+	{
+	}
+
+	public static void hideAds()
+	{
+	}
+
+	public virtual void Main()
+	{
+	}
+
+	public Globals() :
+	base()
+	{
+	}
+}
