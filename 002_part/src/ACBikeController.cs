@@ -21,6 +21,8 @@ public class ACBikeController : BikeController {
 		base.Update();
 		steeringInput = input.GetHorizontal();
 		drivingInput = input.GetVertical();
+		attack.SetCanSteer(frontWheelCollider.isGrounded);
+		attack.SetCanDrive(rearWheelCollider.isGrounded);
 			
 		float x = Mathf.Abs(transform.rotation.eulerAngles.x);
 		float z = Mathf.Abs(transform.rotation.eulerAngles.z);

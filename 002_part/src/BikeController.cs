@@ -52,7 +52,7 @@ public class BikeController : MonoBehaviour{
 	private float yaw;
 	private float pitch;
 
-	public void  Start (){
+	public virtual void  Start (){
 		if (frontWheelCollider == null)
 			Debug.LogError("BikeController (Script): frontWheelCollider variable is not assigned");
 		if (rearWheelCollider == null)
@@ -63,7 +63,12 @@ public class BikeController : MonoBehaviour{
 		yaw = transform.rotation.eulerAngles.y;
 	}
 
-	public void  Update (){
+	public virtual void  Update (){
+	}
+
+	//pre-race countdown: nothing drives while it returns true
+	public virtual bool checkPreRaceTime (){
+		return false;
 	}
 	
 	/// <summary>
@@ -71,6 +76,8 @@ public class BikeController : MonoBehaviour{
 	/// step.
 	/// </summary>
 	public void  FixedUpdate (){
+		if (checkPreRaceTime())
+			return;
         //setup rotation
         updateRotation();
         //get velocity local to bike

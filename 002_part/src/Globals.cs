@@ -33,10 +33,12 @@ public class Globals : MonoBehaviour
 
 	public static void showAds()
 	{
+		MobclixAndroid.showBanner();
 	}
 
 	public static void hideAds()
 	{
+		MobclixAndroid.hideBanner();
 	}
 
 	public virtual void Main()

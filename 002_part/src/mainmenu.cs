@@ -121,9 +121,19 @@ public class mainmenu : MonoBehaviour {
 		//You need to add your developer publicKey here: Globals.javascript
 		Debug.Log("DEBUG Initialization of android IAP goes here");
 		IABAndroid.init(Globals.androidDeveloperPortalPublicKey);
+		IABAndroid.purchaseSucceededEvent += purchaseSucceeded;
 
 		//Request a full screen ad before game begins
 		MobclixAndroid.requestFullScreenAd();
+	}
+
+	//Unlocks what was bought
+	public void purchaseSucceeded(string productId)
+	{
+		if(productId == "allbikes" || productId == "allbikesfull")
+			PlayerPrefs.SetInt("PurchasedBikes", 1);
+		else if(productId == "alllevels" || productId == "alllevelsfull")
+			PlayerPrefs.SetInt("PurchasedLevels", 1);
 	}
 
 	public void Start()
@@ -892,6 +902,7 @@ public class mainmenu : MonoBehaviour {
 			if(GUI.Button(postButtonRect, postButtonTexture.texture))
 			{
 				FacebookAndroid.showPostMessageDialogWithOptions(linkURL, postTitle, pictureURL, postCaption);
+				postedMessage = true;
 			}
 
 			//GUI MENU RECT FOR Mainmenu

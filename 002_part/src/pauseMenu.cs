@@ -100,7 +100,7 @@ private  bool showAdsOnPause;
                 playerCar = GameObject.FindWithTag("player");
                 carp = playerCar.GetComponentInChildren(typeof(playerCheckpoints)) as playerCheckpoints;
             } else if (carp && !displayRaceOVer && (lapCount == carp.GetLap() - 1)) {
-                displayRaceOVer = true;
+                onRaceOver();
                 ranking levelRanking = (ranking)GameObject.FindWithTag("level control").GetComponent(typeof(ranking));
                 levelRanking.playFinishAudio();
             }
@@ -298,7 +298,7 @@ resumeFrame.y = Screen.height - resumeFrame.y - resumeFrame.height;
       var playerscore = (go.GetComponent(typeof(ranking)) as ranking).GetPlayerScore() + raceBonus;
       var pe = m_iPreviousExperience + playerscore;
 
-      var hs = PlayerPrefs.GetInt("Player Score");
+      var hs = m_iHighScore;
       GUI.Label(scoreTextRect, "SCORE  " + playerscore);
       GUI.Label(highScoreTextRect, "HIGH SCORE  " + m_iHighScore);
       

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+[System.Serializable]
+public class Link {
+
+	public GUITexture guiTexture;
+	public string url;
+
+}
