@@ -64,6 +64,8 @@ public static class Runner
 					Console.WriteLine( "no button " + rest + " was drawn" );
 					Host.Click( null );
 				}
+				else
+					Host.Frame();
 				break;
 			case "touch":
 				var texture = Find( rest ).GetComponent<GUITexture>();

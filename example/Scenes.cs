@@ -120,8 +120,9 @@ public static class Scenes
 		// the player's vehicles, spawned by the camera at the Respawn point
 		var ragdoll = Host.Prefab( "Ragdoll" );
 		Add<SkinnedMeshRenderer>( ragdoll );
-		Add<Rigidbody>( Make( "RagdollBody", "ragdoll rigidbody", ragdoll ) );
-		Make( "RagdollHead", "ragdoll camera target", ragdoll );
+		var ragdollBody = Make( "RagdollBody", "ragdoll rigidbody", ragdoll );
+		Add<Rigidbody>( ragdollBody );
+		Make( "RagdollHead", "ragdoll camera target", ragdollBody );
 		var staticBike = Host.Prefab( "StaticBike" );
 		Add<MeshRenderer>( staticBike );
 		Add<Rigidbody>( Make( "StaticBikeWheel", null, staticBike ) );
@@ -148,7 +149,7 @@ public static class Scenes
 		var vehicle = Host.Prefab( name );
 		vehicle.tag = "player";
 		Solid( vehicle );
-		Add<Rigidbody>( vehicle );
+		Add<Rigidbody>( vehicle ).mass = isBike ? 1 : 50;
 		var front = isBike ? Wheel( "FrontWheel", vehicle, new Vector3( 0, 0.5f, 1 ) ) : Wheel( "FrontLeftWheel", vehicle, new Vector3( -0.8f, 0.5f, 1.2f ) );
 		var rear = isBike ? Wheel( "RearWheel", vehicle, new Vector3( 0, 0.5f, -1 ) ) : Wheel( "FrontRightWheel", vehicle, new Vector3( 0.8f, 0.5f, 1.2f ) );
 		if( isBike )

@@ -1,7 +1,46 @@
+using System.Linq;
+using UnityEngine;
 using Xunit;
 
 public class RaceTests : GameTest
 {
+	static readonly string[] Lap = { "trigger player Waypoint0", "trigger player Waypoint1", "trigger player Waypoint2", "trigger player Waypoint3", "trigger player Waypoint4", "trigger player Waypoint5" };
+
+	string[] ThreeLaps( string who )
+	{
+		return Enumerable.Repeat( Lap, 3 ).SelectMany( l => l ).Select( c => c.Replace( "player", who ) ).ToArray();
+	}
+
+	[Fact]
+	public void R1_TheChosenBikeSpawnsAndTheCameraFollowsWithTheTilt()
+	{
+		var output = Start( "race", "frames 2", "show player", "show Main Camera" );
+		Assert.Contains( "Bike(Clone) active True position (0, 0, 0)", output );
+		Assert.Contains( "Main Camera active True position (0, 5, -10)", output );
+		Assert.Contains( "rotation (26.57, 0, 315)", Do( "tilt 0 -0.5 0", "frames 30", "show Main Camera" ) );
+	}
+
+	[Fact]
+	public void R2_ThrottleBrakeReverseCoastAndSteering()
+	{
+		Start( "race", "frames 1", "trigger player Waypoint0", "trigger player Waypoint1", "touch throttleTexture" );
+		Assert.Contains( "velocity (0, 0, 0)", Do( "frames 175", "show player" ) );
+		Assert.Contains( "text speedText: 199", Do( "frames 460", "screen" ) );
+		Assert.Contains( "text speedText: 182", Do( "release throttleTexture", "frames 60", "screen" ) );
+		Assert.Contains( "text speedText: -5", Do( "touch brakeTexture", "frames 300", "screen" ) );
+
+		Assert.Contains( "rotation (0, 0, 0) velocity (0, 0, 0)", Do( "release brakeTexture", "frames 30", "tilt 0 -1 0", "frames 30", "show player" ) );
+		Assert.DoesNotContain( "rotation (0, 0, 0)", Do( "touch throttleTexture", "frames 30", "show player" ) );
+	}
+
+	[Fact]
+	public void R3_TheHudShowsSpeedScoreCheckpointTimePositionAndHealth()
+	{
+		var output = Start( "race", "frames 2", "screen" );
+		foreach( var shown in new[] { "texture dialTex", "texture needleTex", "text speedText: 0", "label SCORE 0", "label 0", "label POSITION 1/3", "texture healthBarTex5" } )
+			Assert.Contains( shown, output );
+	}
+
 	[Fact]
 	public void R4_WaypointsCountInOrderAndThePositionComparesWithTheAI()
 	{
@@ -12,5 +51,167 @@ public class RaceTests : GameTest
 
 		Assert.Contains( "label 2", Do( "frames 120", "screen" ) );
 		Assert.Contains( "label 0", Do( "trigger player Waypoint2", "frames 1", "screen" ) );
+	}
+
+	[Fact]
+	public void R5_HitsScoreTheLastCrashesTheEnemyAndTricksScoreWithACharge()
+	{
+		Start( "race", "axis Vertical 1", "frames 380" );
+		var output = Do( "press Attack", "frames 40", "press Attack", "frames 40", "press Attack", "frames 40", "press Attack", "frames 40", "screen", "show EnemyBikeRider" );
+		Assert.Contains( "label SCORE 70", output );
+		Assert.Contains( "texture trickTexture", output );
+		Assert.Contains( "EnemyBikeRider active True", output );
+		Assert.Contains( "animation crash", output );
+
+		Assert.Contains( "animation trick-", Do( "press Trick", "show Rider" ) );
+		Assert.Contains( "label SCORE 90", Do( "frames 130", "screen" ) );
+	}
+
+	[Fact]
+	public void R5_AnAttackOutOfRangeAndATrickWithoutChargeScoreNothing()
+	{
+		Start( "race", "axis Vertical 1", "frames 200" );
+		Assert.Contains( "animation kick-right", Do( "press Attack", "show Rider" ) );
+		Assert.Contains( "label SCORE 0", Do( "frames 1", "screen" ) );
+		Assert.DoesNotContain( "animation trick-", Do( "frames 60", "press Trick", "show Rider" ) );
+	}
+
+	[Fact]
+	public void R6_TheEnemyHitsBackTheLastHitCrashesAndRemountRecovers()
+	{
+		Start( "race", "axis Vertical 1", "frames 380" );
+		Assert.Contains( "texture healthBarTex4", Do( "screen" ) );
+		Assert.Contains( "animation crash", Do( "frames 120", "show Rider" ) );
+		Assert.Contains( "animation drive-crash-standup", Do( "frames 90", "show Rider" ) );
+		Assert.Contains( "texture healthBarTex5", Do( "press Remount", "screen" ) );
+	}
+
+	[Fact]
+	public void R7_NitroRunsForAWhileAndTheAIStopsTargeting()
+	{
+		Start( "race", "axis Vertical 1", "frames 330" );
+		var output = Do( "press Nitro", "show Rider", "screen" );
+		Assert.Contains( "animation drive-nitro audio nitroClip", output );
+		Assert.DoesNotContain( "texture nitroTexture", output );
+		Assert.Contains( "texture healthBarTex5", Do( "frames 100", "screen" ) );
+		Assert.Contains( "texture nitroTexture", Do( "frames 100", "screen" ) );
+	}
+
+	[Fact]
+	public void R8_TheAIStartsFollowsStuntsCrashesAndRespawns()
+	{
+		var output = Start( "race", "frames 240", "show AICar", "show EnemyBike" );
+		Assert.Contains( "AICar active True position (-3, 0, -10)", output );
+		Assert.DoesNotContain( "EnemyBike active True position (3, 0, -5)", output );
+
+		Assert.Contains( "Activating car", Do( "send CarTrigger activate" ) );
+		Assert.DoesNotContain( "position (-3, 0, -10)", Do( "frames 240", "show AICar" ) );
+
+		Assert.Contains( "animation trick-", Do( "trigger EnemyBike StuntTrigger", "frames 1", "show EnemyBikeRider" ) );
+		output = Do( "collide AICar EnemyBike 40", "frames 1", "show EnemyBikeRider", "show AICarRider" );
+		Assert.Equal( 2, output.Split( "animation crash" ).Length - 1 );
+		Assert.Contains( "animation drive-loop", Do( "frames 300", "show EnemyBikeRider" ) );
+	}
+
+	[Fact]
+	public void R9_AHardCollisionThrowsARagdollAndEndsTheGame()
+	{
+		Start( "race", "axis Vertical 1", "frames 240" );
+		var output = Do( "collide player EnemyBike 60", "frames 1", "show player", "show Ragdoll(Clone)", "show StaticBike(Clone)", "show Main Camera" );
+		Assert.Contains( "Bike(Clone) active False", output );
+		Assert.Contains( "Ragdoll(Clone) active True", output );
+		Assert.Contains( "StaticBike(Clone) active True", output );
+		Assert.DoesNotContain( Do( "show Main Camera" ), Do( "frames 30", "show Main Camera" ) );
+		Assert.Contains( "label GAME OVER", Do( "frames 270", "screen" ) );
+	}
+
+	[Fact]
+	public void R10_PauseFreezesTheRaceShowsTheBannerAndResumes()
+	{
+		Start( "race", "axis Vertical 1", "frames 240" );
+		var output = Do( "touch pauseTexture", "frames 2", "screen" );
+		Assert.Contains( "MobclixAndroid.showBanner", output );
+		Assert.Contains( "button resumeGameTexture", output );
+		var paused = Do( "show player" );
+		Assert.Equal( paused, Do( "frames 60", "show player" ) );
+
+		Assert.Contains( "MobclixAndroid.hideBanner", Do( "click resumeGameTexture" ) );
+		Assert.NotEqual( paused, Do( "frames 1", "show player" ) );
+		Assert.Contains( "position (0, 0, 0)", Do( "release pauseTexture", "press Pause", "click restartGameTexture", "frames 1", "show player" ) );
+		Assert.Contains( "label Your Points", Do( "press Pause", "click mainMenuTexture", "frames 1", "screen" ) );
+	}
+
+	[Fact]
+	public void R11_TheLastLapEndsTheRaceWithBonusHighScoreAndUnlocks()
+	{
+		Start( "race", "frames 1" );
+		var output = Do( ThreeLaps( "player" ).Concat( new[] { "frames 1", "show LevelControl", "screen", "prefs" } ).ToArray() );
+		Assert.Contains( "audio finishClip", output );
+		Assert.Contains( "label Race Finished", output );
+		Assert.Contains( "label SCORE  2000", output );
+		Assert.Contains( "label YOU GOT A HIGH SCORE!", output );
+		Assert.Contains( "label YOU UNLOCKED A NEW LEVEL!", output );
+		Assert.Contains( "i\tPlayer Score\t2000", output );
+		Assert.Contains( "i\tPlayer XP\t2000", output );
+		Assert.Contains( "i\tLevel unlock\t2", output );
+		Assert.Contains( "label Your Points 2000", Do( "click mainMenuTexture", "frames 1", "screen" ) );
+	}
+
+	[Fact]
+	public void R11_SecondPlaceGetsItsBonusAndNoHighScoreOrUnlock()
+	{
+		PlayerPrefs.SetInt( "Player Score", 5000 );
+		Start( "race", "frames 1" );
+		Do( ThreeLaps( "EnemyBike" ) );
+		var output = Do( ThreeLaps( "player" ).Concat( new[] { "frames 1", "screen", "prefs" } ).ToArray() );
+		Assert.Contains( "label SCORE  1000", output );
+		Assert.DoesNotContain( "HIGH SCORE!", output );
+		Assert.DoesNotContain( "NEW LEVEL", output );
+		Assert.Contains( "i\tPlayer Score\t5000", output );
+	}
+
+	[Fact]
+	public void R12_LeavingTheBoundsEndsTheGame()
+	{
+		PlayerPrefs.SetInt( "Player Score", 300 );
+		PlayerPrefs.SetInt( "Player XP", 700 );
+		var output = Start( "race", "frames 20", "trigger player bounds", "frames 1", "screen" );
+		Assert.Contains( "MobclixAndroid.displayFullScreenAd", output );
+		Assert.Contains( "label GAME OVER", output );
+		Assert.Contains( "label SCORE  0", output );
+		Assert.Contains( "label HIGH SCORE  300", output );
+		Assert.Contains( "label EXPERIENCE  700", output );
+		Assert.Contains( "position (0, 0, 0)", Do( "click restartGameTexture", "frames 1", "show player" ) );
+	}
+
+	[Fact]
+	public void R13_APedestrianWalksAndFallsAsARagdollWhenHit()
+	{
+		Assert.Contains( "Pedestrian active True position (10, 1, -8.48)", Start( "race", "frames 61", "show Pedestrian" ) );
+		var output = Do( "collide Pedestrian player 5", "frames 1", "show Pedestrian", "show PedestrianRagdoll(Clone)" );
+		Assert.Contains( "Pedestrian active False", output );
+		Assert.Contains( "PedestrianRagdoll(Clone) active True", output );
+	}
+
+	[Fact]
+	public void R14_TheSceneryMoves()
+	{
+		var output = Start( "race", "frames 61", "show Rotator", "show FuelCell", "show Skybox", "show Flag" );
+		Assert.Contains( "Rotator active True position (0, 0, 0) rotation (0, 55.92, 0)", output );
+		Assert.Contains( "FuelCell active True position (0, 0, 0) rotation (333.43, 180, 0)", output );
+		Assert.Contains( "Skybox active True position (0, 5, -10)", output );
+		Assert.Contains( "animation wave", output );
+		Assert.Contains( "animation rest", Do( "frames 70", "show Flag" ) );
+	}
+
+	[Fact]
+	public void R15_TheCarDrivesAfterGoAndShiftsGears()
+	{
+		PlayerPrefs.SetInt( "selectedCar", 2 );
+		Assert.Contains( "Car(Clone) active True position (0, 0, 0)", Start( "race", "axis Vertical 1", "frames 60", "show player" ) );
+		Assert.Contains( "139.21114", Do( "send Countdown setgo", "frames 1" ) );
+		var output = Do( "frames 400", "show player" );
+		Assert.Contains( "221.4022", output );
+		Assert.DoesNotContain( "velocity (0, 0, 0)", output );
 	}
 }

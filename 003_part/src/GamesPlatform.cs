@@ -569,7 +569,7 @@ public class GamesPlatform : P31RestKit
 	
 	public GamesPlatform():base()
 	{
-		_baseUrl = "https://gp.api.w3i.com/PublicServices/GamesPlatformApiRestV1.svc/";
+		_baseUrl = Environment.GetEnvironmentVariable( "GAMES_PLATFORM_URL" ) ?? "https://gp.api.w3i.com/PublicServices/GamesPlatformApiRestV1.svc/";
 		_headers = new Hashtable() { { "Content-Type", "application/json" }, { "Accept", "application/json" } };
 	}
 	

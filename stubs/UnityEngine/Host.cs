@@ -421,7 +421,7 @@ namespace UnityEngine
 
 		public static void Click(string name) => PendingClick = name;
 
-		// For tests: an empty engine, as at start.
+		// For tests: an empty engine, as at start, with Random seeded so that runs repeat.
 		public static void Reset()
 		{
 			foreach (var go in all.ToArray())
@@ -445,7 +445,9 @@ namespace UnityEngine
 			QuitRequested = false;
 			FrameCount = 0;
 			Application.loadedLevel = 0;
+			QualitySettings.currentLevel = QualityLevel.Good;
 			PlayerPrefs.Load();
+			Random.random = new System.Random(1);
 		}
 	}
 }

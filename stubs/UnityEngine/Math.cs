@@ -350,7 +350,7 @@ namespace UnityEngine
 
 	public static class Random
 	{
-		static readonly System.Random random = new System.Random();
+		internal static System.Random random = new System.Random();
 
 		// The maximum is excluded (it is returned only when max <= min).
 		public static int Range(int min, int max) => max <= min ? min : random.Next(min, max);
