@@ -23,7 +23,8 @@ public abstract class GameTest : IDisposable
 	{
 		output.GetStringBuilder().Clear();
 		Runner.Start( scene );
-		return output + Do( commands );
+		var started = output.ToString();
+		return started + Do( commands );
 	}
 
 	protected string Do( params string[] commands )

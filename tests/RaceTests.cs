@@ -27,10 +27,15 @@ public class RaceTests : GameTest
 		Assert.Contains( "velocity (0, 0, 0)", Do( "frames 175", "show player" ) );
 		Assert.Contains( "text speedText: 199", Do( "frames 460", "screen" ) );
 		Assert.Contains( "text speedText: 182", Do( "release throttleTexture", "frames 60", "screen" ) );
-		Assert.Contains( "text speedText: -5", Do( "touch brakeTexture", "frames 300", "screen" ) );
+		Assert.Contains( "animation stoppie 180", Do( "touch brakeTexture", "frames 10", "show Rider" ) );
+		var output = Do( "frames 290", "screen", "show Rider" );
+		Assert.Contains( "text speedText: -5", output );
+		Assert.Contains( "animation backwards", output );
 
 		Assert.Contains( "rotation (0, 0, 0) velocity (0, 0, 0)", Do( "release brakeTexture", "frames 30", "tilt 0 -1 0", "frames 30", "show player" ) );
-		Assert.DoesNotContain( "rotation (0, 0, 0)", Do( "touch throttleTexture", "frames 30", "show player" ) );
+		output = Do( "touch throttleTexture", "frames 30", "show player", "show Rider" );
+		Assert.DoesNotContain( "Bike(Clone) active True position (0, 0, 0) rotation (0, 0, 0)", output );
+		Assert.Contains( "animation drive-right", output );
 	}
 
 	[Fact]

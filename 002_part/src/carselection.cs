@@ -9,18 +9,12 @@ public class carselection : MonoBehaviour {
 	public int whichlevel = 1;		// 1-based
 
 	public virtual void carselections () {
-		if (whichcar > bikes.Length)
-			whichcar = 1;
-		if (whichcar < 1)
-			whichcar = bikes.Length;
+		whichcar = Wrap(whichcar, bikes);
 		ShowOnly(bikes[whichcar - 1]);
 	}
 
 	public virtual void levelselections () {
-		if (whichlevel > levels.Length)
-			whichlevel = 1;
-		if (whichlevel < 1)
-			whichlevel = levels.Length;
+		whichlevel = Wrap(whichlevel, levels);
 		ShowOnly(levels[whichlevel - 1]);
 	}
 
@@ -30,6 +24,15 @@ public class carselection : MonoBehaviour {
 
 	public virtual void setmainmenu () {
 		ShowOnly(null);
+	}
+
+	// past the last comes the first, before the first the last
+	private int Wrap (int which, GameObject[] shown) {
+		if (which > shown.Length)
+			return 1;
+		if (which < 1)
+			return shown.Length;
+		return which;
 	}
 
 	private void ShowOnly (GameObject shown) {
