@@ -65,11 +65,7 @@ namespace GamesPlatformService
 		readonly Dictionary<long, User> _users = new Dictionary<long, User>();
 		readonly Dictionary<string, User> _facebookUsers = new Dictionary<string, User>();
 		readonly Dictionary<string, User> _tokens = new Dictionary<string, User>();
-		readonly List<string> _records = new List<string>();
 		long _lastSessionId, _lastUserId;
-
-		/// <summary>Every line printed so far: sessions, tracked events, validations, purchases, users.</summary>
-		public string[] Records { get { lock( _lock ) return _records.ToArray(); } }
 
 		/// <summary>Serves on http://127.0.0.1:port/ until Stop; port 0 takes a free one.</summary>
 		public static Server Start( int port, string dataFile = null )
@@ -167,10 +163,10 @@ namespace GamesPlatformService
 			// The route is matched at the end of the path, so a base URL with a path of its own works too.
 			var path = request.Url.AbsolutePath.TrimStart( '/' );
 			call.path = _routes.Keys.FirstOrDefault( k => path == k || path.EndsWith( "/" + k ) );
-			if( call.path == null || request.HttpMethod != "POST" )
+			if( call.path == null )
 			{
-				call.status = call.path == null ? 404 : 405;
-				answer = violation( call.path == null ? "Path" : "Method", DoesNotExist, "no POST service at /" + path );
+				call.status = 404;
+				answer = violation( "Path", DoesNotExist, "no service at /" + path );
 			}
 			else
 			{
@@ -206,7 +202,6 @@ namespace GamesPlatformService
 
 		void print( string line )
 		{
-			_records.Add( line );
 			Console.WriteLine( line );
 		}
 

@@ -74,7 +74,6 @@ namespace UnityEngine
 		public static float GetAxis(string axisName) => Host.axes.TryGetValue(axisName, out var value) ? value : 0;
 		public static bool GetButton(string buttonName) => Host.held.Contains(buttonName) || Host.pressed.Contains(buttonName);
 		public static bool GetButtonDown(string buttonName) => Host.pressed.Contains(buttonName);
-		public static bool GetKey(string name) => GetButton(name);
 		public static bool GetKeyDown(string name) => GetButtonDown(name);
 		public static Touch[] touches => Host.Touches.ToArray();
 		public static int touchCount => Host.Touches.Count;

@@ -26,7 +26,7 @@ namespace UnityEngine
 		{
 			try
 			{
-				using var request = new HttpRequestMessage(postData is null ? HttpMethod.Get : HttpMethod.Post, url);
+				using var request = new HttpRequestMessage(HttpMethod.Post, url);
 				if (postData is not null)
 					request.Content = new ByteArrayContent(postData);
 				if (headers is not null)
