@@ -44,7 +44,24 @@ public static class Runner
 			Command( line );
 	}
 
+	// an unknown object or an unreadable number is told, and the run goes on
 	public static void Command( string line )
+	{
+		try
+		{
+			Execute( line );
+		}
+		catch( FormatException )
+		{
+			Console.WriteLine( "no number could be read in " + line );
+		}
+		catch( ArgumentException e )
+		{
+			Console.WriteLine( e.Message );
+		}
+	}
+
+	static void Execute( string line )
 	{
 		var words = line.Split( ' ', StringSplitOptions.RemoveEmptyEntries );
 		if( words.Length == 0 )

@@ -11,6 +11,9 @@ public static class Scenes
 
 	static int guiTextures;
 
+	// narrow enough that a rider docked alongside, 1.5 m off, does not touch
+	static readonly Vector3 BikeSize = new Vector3( 0.8f, 1.5f, 2 ), CarSize = new Vector3( 1.4f, 1.4f, 4 );
+
 	public static void Register()
 	{
 		Host.RegisterScene( Menu, BuildMenu );
@@ -78,26 +81,31 @@ public static class Scenes
 
 		Make( "Respawn", "Respawn" );
 
+		// the course, a closed loop of trigger gates: three up the start straight, one on each other side
 		var waypoints = Make( "Waypoints", "Waypoints" );
 		Add<DrawWaypointGizmos_Script>( waypoints );
-		for( int i = 0; i < 6; i++ )
+		var gates = new[] { new Vector3( 0, 0, 100 ), new Vector3( 0, 0, 200 ), new Vector3( 0, 0, 300 ), new Vector3( 100, 0, 400 ), new Vector3( 200, 0, 200 ), new Vector3( 100, 0, 0 ) };
+		for( int i = 0; i < gates.Length; i++ )
 		{
-			var waypoint = Solid( Make( "Waypoint" + i, null, waypoints, new Vector3( 0, 0, 40 * ( i + 1 ) ) ) );
+			// across the track: wide in x on the sides that run north and south, wide in z on the others
+			var across = i == 3 || i == 5 ? new Vector3( 4, 6, 20 ) : new Vector3( 20, 6, 4 );
+			var waypoint = Solid( Make( "Waypoint" + i, null, waypoints, gates[i] ), across, true );
 			if( i == 2 || i == 5 )
 				Add<ACCheckpoint>( waypoint );
 		}
-		Solid( Make( "bounds" ) );
-		Add<ACStuntTrigger>( Solid( Make( "StuntTrigger", null, null, new Vector3( 0, 0, 100 ) ) ) );
+		// beside the start straight, off the track
+		Solid( Make( "bounds", null, null, new Vector3( -70, 0, 200 ) ), new Vector3( 100, 10, 600 ), true );
+		Add<ACStuntTrigger>( Solid( Make( "StuntTrigger", null, null, new Vector3( 0, 0, 150 ) ), new Vector3( 20, 6, 4 ), true ) );
 
 		// the AI: a car that starts when its trigger fires, and an enemy bike that always runs
 		var car = AI( "AICar", waypoints, true, new Vector3( -3, 0, -10 ) );
-		Add<ACCarTrigger>( Solid( Make( "CarTrigger", null, null, new Vector3( 0, 0, 20 ) ) ) ).target = car;
+		Add<ACCarTrigger>( Solid( Make( "CarTrigger", null, null, new Vector3( 0, 0, 20 ) ), new Vector3( 20, 6, 4 ), true ) ).target = car;
 		AI( "EnemyBike", waypoints, false, new Vector3( 3, 0, -5 ) );
 
 		var path = Make( "PedestrianPath" );
-		Solid( Make( "PathPoint0", null, path, new Vector3( 10, 0, 0 ) ) );
-		Solid( Make( "PathPoint1", null, path, new Vector3( 10, 0, 30 ) ) );
-		var pedestrian = Solid( Make( "Pedestrian", null, null, new Vector3( 10, 1, -10 ) ) );
+		Solid( Make( "PathPoint0", null, path, new Vector3( 10, 0, -5 ) ), new Vector3( 2, 2, 2 ), true );
+		Solid( Make( "PathPoint1", null, path, new Vector3( 10, 0, 5 ) ), new Vector3( 2, 2, 2 ), true );
+		var pedestrian = Solid( Make( "Pedestrian", null, null, new Vector3( 10, 1, -10 ) ), new Vector3( 0.6f, 2, 0.6f ), false );
 		Add<Rigidbody>( pedestrian );
 		var walker = Add<ACPedestrian>( pedestrian );
 		walker.waypointContainer = path;
@@ -148,7 +156,7 @@ public static class Scenes
 	{
 		var vehicle = Host.Prefab( name );
 		vehicle.tag = "player";
-		Solid( vehicle );
+		Solid( vehicle, isBike ? BikeSize : CarSize, false );
 		Add<Rigidbody>( vehicle ).mass = isBike ? 1 : 50;
 		var front = isBike ? Wheel( "FrontWheel", vehicle, new Vector3( 0, 0.5f, 1 ) ) : Wheel( "FrontLeftWheel", vehicle, new Vector3( -0.8f, 0.5f, 1.2f ) );
 		var rear = isBike ? Wheel( "RearWheel", vehicle, new Vector3( 0, 0.5f, -1 ) ) : Wheel( "FrontRightWheel", vehicle, new Vector3( 0.8f, 0.5f, 1.2f ) );
@@ -187,7 +195,7 @@ public static class Scenes
 
 	static ACComputerControl AI( string name, GameObject waypoints, bool isCar, Vector3 position )
 	{
-		var vehicle = Solid( Make( name, "Enemy", null, position ) );
+		var vehicle = Solid( Make( name, "Enemy", null, position ), isCar ? CarSize : BikeSize, false );
 		Add<Rigidbody>( vehicle );
 		var ai = Add<ACComputerControl>( vehicle );
 		ai.isCar = isCar;
@@ -248,10 +256,12 @@ public static class Scenes
 		return (T)go.AddComponent( typeof( T ) );
 	}
 
-	// a collider and a renderer, as waypoints and triggers have
-	static GameObject Solid( GameObject go )
+	// a box collider and a renderer, as waypoints and triggers have
+	static GameObject Solid( GameObject go, Vector3 size, bool isTrigger )
 	{
-		Add<Collider>( go );
+		var collider = Add<Collider>( go );
+		collider.size = size;
+		collider.isTrigger = isTrigger;
 		Add<MeshRenderer>( go ).material = new Material();
 		return go;
 	}

@@ -23,7 +23,8 @@ public class RaceTests : GameTest
 	[Fact]
 	public void R2_ThrottleBrakeReverseCoastAndSteering()
 	{
-		Start( "race", "frames 1", "trigger player Waypoint0", "trigger player Waypoint1", "touch throttleTexture" );
+		// the enemy bike sent four gates ahead, off the start straight, so that it does not fight
+		Start( "race", "frames 1", "trigger EnemyBike Waypoint0", "trigger EnemyBike Waypoint1", "trigger EnemyBike Waypoint2", "trigger EnemyBike Waypoint3", "touch throttleTexture" );
 		Assert.Contains( "velocity (0, 0, 0)", Do( "frames 175", "show player" ) );
 		Assert.Contains( "text speedText: 199", Do( "frames 460", "screen" ) );
 		Assert.Contains( "text speedText: 182", Do( "release throttleTexture", "frames 60", "screen" ) );
@@ -47,15 +48,23 @@ public class RaceTests : GameTest
 	}
 
 	[Fact]
-	public void R4_WaypointsCountInOrderAndThePositionComparesWithTheAI()
+	public void R4_ARideThroughTheGatesCountsThemAndThePositionComparesWithTheAI()
 	{
-		Assert.Contains( "label POSITION 1/3", Start( "race", "frames 1", "screen" ) );
+		Assert.Contains( "label POSITION 1/3", Start( "race", "axis Vertical 1", "frames 400", "screen" ) );
+		// the enemy bike, past the rider its hits have crashed, has gone through one gate more
+		Assert.Contains( "label POSITION 2/3", Do( "frames 200", "screen" ) );
+		var output = Do( "frames 330", "screen" );
+		Assert.Contains( "label 0", output );
+		Assert.Contains( "label POSITION 2/3", output );
+	}
+
+	[Fact]
+	public void R4_AWaypointOutOfOrderDoesNotCount()
+	{
+		Start( "race", "frames 1" );
 		Assert.Contains( "label POSITION 2/3", Do( "trigger EnemyBike Waypoint0", "frames 1", "screen" ) );
 		Assert.Contains( "label POSITION 2/3", Do( "trigger player Waypoint1", "frames 1", "screen" ) );
 		Assert.Contains( "label POSITION 1/3", Do( "trigger player Waypoint0", "trigger player Waypoint1", "frames 1", "screen" ) );
-
-		Assert.Contains( "label 2", Do( "frames 120", "screen" ) );
-		Assert.Contains( "label 0", Do( "trigger player Waypoint2", "frames 1", "screen" ) );
 	}
 
 	[Fact]
@@ -69,7 +78,7 @@ public class RaceTests : GameTest
 		Assert.Contains( "animation crash", output );
 
 		Assert.Contains( "animation trick-", Do( "press Trick", "show Rider" ) );
-		Assert.Contains( "label SCORE 90", Do( "frames 130", "screen" ) );
+		Assert.Contains( "label SCORE 85", Do( "frames 130", "screen" ) );
 	}
 
 	[Fact]
@@ -103,17 +112,20 @@ public class RaceTests : GameTest
 	}
 
 	[Fact]
-	public void R8_TheAIStartsFollowsStuntsCrashesAndRespawns()
+	public void R8_TheAIStartsFollowsTheGatesStuntsAndCrashes()
 	{
 		var output = Start( "race", "frames 240", "show AICar", "show EnemyBike" );
 		Assert.Contains( "AICar active True position (-3, 0, -10)", output );
 		Assert.DoesNotContain( "EnemyBike active True position (3, 0, -5)", output );
 
 		Assert.Contains( "Activating car", Do( "send CarTrigger activate" ) );
-		Assert.DoesNotContain( "position (-3, 0, -10)", Do( "frames 240", "show AICar" ) );
+		output = Do( "frames 300", "show AICar", "show EnemyBikeRider" );
+		Assert.DoesNotContain( "position (-3, 0, -10)", output );
+		Assert.Contains( "animation trick-", output );
 
-		Assert.Contains( "animation trick-", Do( "trigger EnemyBike StuntTrigger", "frames 1", "show EnemyBikeRider" ) );
-		output = Do( "collide AICar EnemyBike 40", "frames 1", "show EnemyBikeRider", "show AICarRider" );
+		// gate by gate round the course, the bike ends its lap past the last gate, and the car runs into it there
+		output = Do( "frames 1200", "show EnemyBike", "show AICar" );
+		Assert.Contains( "EnemyBike active True position (102.09, 0.25, 3.94)", output );
 		Assert.Equal( 2, output.Split( "animation crash" ).Length - 1 );
 		Assert.Contains( "animation drive-loop", Do( "frames 300", "show EnemyBikeRider" ) );
 	}
@@ -180,7 +192,8 @@ public class RaceTests : GameTest
 	{
 		PlayerPrefs.SetInt( "Player Score", 300 );
 		PlayerPrefs.SetInt( "Player XP", 700 );
-		var output = Start( "race", "frames 20", "trigger player bounds", "frames 1", "screen" );
+		// steered off the track, into the bounds beside the start straight
+		var output = Start( "race", "axis Vertical 1", "frames 240", "tilt 0 1 0", "frames 200", "screen" );
 		Assert.Contains( "MobclixAndroid.displayFullScreenAd", output );
 		Assert.Contains( "label GAME OVER", output );
 		Assert.Contains( "label SCORE  0", output );
@@ -193,6 +206,10 @@ public class RaceTests : GameTest
 	public void R13_APedestrianWalksAndFallsAsARagdollWhenHit()
 	{
 		Assert.Contains( "Pedestrian active True position (10, 1, -8.48)", Start( "race", "frames 61", "show Pedestrian" ) );
+		// at the end of its path it stays
+		var end = Do( "frames 600", "show Pedestrian" );
+		Assert.Contains( "position (10, 1, 3.72)", end );
+		Assert.Equal( end, Do( "frames 60", "show Pedestrian" ) );
 		var output = Do( "collide Pedestrian player 5", "frames 1", "show Pedestrian", "show PedestrianRagdoll(Clone)" );
 		Assert.Contains( "Pedestrian active False", output );
 		Assert.Contains( "PedestrianRagdoll(Clone) active True", output );
@@ -213,9 +230,10 @@ public class RaceTests : GameTest
 	public void R15_TheCarDrivesAfterGoAndShiftsGears()
 	{
 		PlayerPrefs.SetInt( "selectedCar", 2 );
-		Assert.Contains( "Car(Clone) active True position (0, 0, 0)", Start( "race", "axis Vertical 1", "frames 60", "show player" ) );
+		Assert.Contains( "Car(Clone) active True position (0, 0, 0) rotation (0, 0, 0)", Start( "race", "axis Vertical 1", "frames 60", "show player" ) );
 		Assert.Contains( "139.21114", Do( "send Countdown setgo", "frames 1" ) );
-		var output = Do( "frames 400", "show player" );
+		Assert.DoesNotContain( "rotation (0, 0, 0)", Do( "axis Horizontal 1", "frames 20", "show player" ) );
+		var output = Do( "axis Horizontal 0", "frames 400", "show player" );
 		Assert.Contains( "221.4022", output );
 		Assert.DoesNotContain( "velocity (0, 0, 0)", output );
 	}

@@ -26,6 +26,7 @@ namespace UnityEngine
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly List<Object> doomed = new List<Object>();
 		static readonly Dictionary<(Type, string), MethodInfo[]> methods = new Dictionary<(Type, string), MethodInfo[]>();
+		static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 		static bool building, inFrame;
 		static int levelToLoad = -1;
 
@@ -320,6 +321,7 @@ namespace UnityEngine
 				}
 			Phase("FixedUpdate");
 			StepPhysics(Time.deltaTime);
+			StepContacts();
 			Phase("Update");
 			StepCoroutines();
 			foreach (var animation in Live().SelectMany(go => go.components.OfType<Animation>()).ToArray())
@@ -369,6 +371,17 @@ namespace UnityEngine
 			foreach (var wheel in wheels)
 				if (Body(wheel.gameObject) is { isKinematic: false } body && wheel.isGrounded && wheel.motorTorque != 0)
 					body.velocity += body.transform.forward * (wheel.motorTorque / wheel.radius / body.mass * dt);
+			// a grounded steered wheel turns its body about the up axis: speed x tan(angle) / wheelbase,
+			// the wheelbase twice the wheel's distance ahead of the body's centre
+			foreach (var steered in wheels.Where(w => w.isGrounded && w.steerAngle != 0).GroupBy(w => Body(w.gameObject)))
+				if (steered.Key is { isKinematic: false } body)
+				{
+					float speed = Vector3.Dot(body.velocity, body.transform.forward);
+					float rate = steered.Average(w => speed * (float)Math.Tan(w.steerAngle * Math.PI / 180) / (2 * body.transform.InverseTransformPoint(w.transform.position).z));
+					var turn = Quaternion.Euler(0, rate * dt * 180 / (float)Math.PI, 0);
+					body.rotation = turn * body.rotation;
+					body.velocity = turn * body.velocity;
+				}
 			foreach (var body in Live().SelectMany(go => go.components.OfType<Rigidbody>()).ToArray())
 				if (!body.isKinematic)
 				{
@@ -383,25 +396,65 @@ namespace UnityEngine
 
 		static Collider ColliderOf(GameObject go) => (Collider)(go.GetComponent(typeof(Collider)) ?? go.GetComponentInChildren(typeof(Collider)));
 
-		public static void Trigger(GameObject a, GameObject b)
+		static bool Overlap(Collider a, Collider b)
 		{
-			Collider colliderA = ColliderOf(a), colliderB = ColliderOf(b);
+			Vector3 d = a.transform.position - b.transform.position, reach = (a.size + b.size) * 0.5f;
+			return Math.Abs(d.x) < reach.x && Math.Abs(d.y) < reach.y && Math.Abs(d.z) < reach.z;
+		}
+
+		// Each pair of boxes on different objects, one at least on a Rigidbody, that begins to overlap
+		// gets the trigger or the collision message, once until the two part.
+		static void StepContacts()
+		{
+			var colliders = Live().SelectMany(go => go.components.OfType<Collider>()).Where(c => c is not WheelCollider).ToArray();
+			var now = new HashSet<(Collider, Collider)>();
+			for (int i = 0; i < colliders.Length; i++)
+				for (int j = i + 1; j < colliders.Length; j++)
+				{
+					Collider a = colliders[i], b = colliders[j];
+					Rigidbody bodyA = Body(a.gameObject), bodyB = Body(b.gameObject);
+					if (a.gameObject == b.gameObject || (object)bodyA == bodyB || !Overlap(a, b))
+						continue;
+					now.Add((a, b));
+					if (touching.Contains((a, b)))
+						continue;
+					if (a.isTrigger || b.isTrigger)
+						Trigger(a.gameObject, a, b.gameObject, b);
+					else
+						Collide(a.gameObject, a, b.gameObject, b, (bodyA?.velocity ?? Vector3.zero) - (bodyB?.velocity ?? Vector3.zero));
+				}
+			touching = now;
+		}
+
+		public static void Trigger(GameObject a, GameObject b) => Trigger(a, ColliderOf(a), b, ColliderOf(b));
+
+		static void Trigger(GameObject a, Collider colliderA, GameObject b, Collider colliderB)
+		{
 			Send(a, "OnTriggerEnter", colliderB);
 			Send(b, "OnTriggerEnter", colliderA);
 		}
 
-		public static void Collide(GameObject a, GameObject b, float speed)
+		public static void Collide(GameObject a, GameObject b, float speed) => Collide(a, ColliderOf(a), b, ColliderOf(b), Across(a, b) * speed);
+
+		// The horizontal direction from a to b.
+		static Vector3 Across(GameObject a, GameObject b)
 		{
-			Vector3 pa = a.transform.position, pb = b.transform.position, d = pb - pa;
+			var d = b.transform.position - a.transform.position;
 			d.y = 0;
-			d = d.sqrMagnitude > 1e-10f ? d.normalized : Vector3.forward;
-			var middle = (pa + pb) * 0.5f;
-			Collision Hit(GameObject other, Vector3 normal) => new Collision
+			return d.sqrMagnitude > 1e-10f ? d.normalized : Vector3.forward;
+		}
+
+		// velocity is a's velocity relative to b's.
+		static void Collide(GameObject a, Collider colliderA, GameObject b, Collider colliderB, Vector3 velocity)
+		{
+			var d = Across(a, b);
+			var middle = (a.transform.position + b.transform.position) * 0.5f;
+			Collision Hit(GameObject other, Collider collider, Vector3 normal, Vector3 relative) => new Collision
 			{
-				gameObject = other, rigidbody = Body(other), collider = ColliderOf(other), relativeVelocity = normal * speed,
+				gameObject = other, rigidbody = Body(other), collider = collider, relativeVelocity = relative,
 				contacts = new[] { new ContactPoint { point = middle, normal = normal } },
 			};
-			Collision atA = Hit(b, -d), atB = Hit(a, d);
+			Collision atA = Hit(b, colliderB, -d, -velocity), atB = Hit(a, colliderA, d, velocity);
 			Send(a, "OnCollisionEnter", atA);
 			Send(b, "OnCollisionEnter", atB);
 		}

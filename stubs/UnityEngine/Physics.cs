@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine: plain physics. Bodies move by their velocity (Host steps them),
-// rays hit a flat ground plane at y = 0, and collisions and triggers come from the host.
+// Stand-in for the Unity engine: plain physics. Bodies move by their velocity and steered wheels turn
+// them (Host steps them), rays hit a flat ground plane at y = 0, and colliders are boxes that send
+// trigger and collision messages when they begin to overlap; the host can send those too.
 namespace UnityEngine
 {
 	public class Rigidbody : Component
@@ -22,8 +23,11 @@ namespace UnityEngine
 		public bool SweepTest(Vector3 direction, out RaycastHit hitInfo, float distance) => Physics.Raycast(position, direction, out hitInfo, distance);
 	}
 
+	// A box centred on its object, its size in world axes.
 	public class Collider : Component
 	{
+		public bool isTrigger { get; set; }
+		public Vector3 size { get; set; } = Vector3.one;
 	}
 
 	public class WheelCollider : Collider
