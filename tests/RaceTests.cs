@@ -123,9 +123,12 @@ public class RaceTests : GameTest
 		Assert.DoesNotContain( "position (-3, 0, -10)", output );
 		Assert.Contains( "animation trick-", output );
 
-		// gate by gate round the course, the bike ends its lap past the last gate, and the car runs into it there
-		output = Do( "frames 1200", "show EnemyBike", "show AICar" );
-		Assert.Contains( "EnemyBike active True position (102.09, 0.25, 3.94)", output );
+		// gate by gate round the course and on into its second lap, past gate 0 and then gate 1 again
+		Assert.Contains( "EnemyBike active True position (-1.3, 0.25, 150.27)", Do( "frames 1140", "show EnemyBike" ) );
+		Assert.Contains( "EnemyBike active True position (-0.02, 0.25, 250.25)", Do( "frames 120", "show EnemyBike" ) );
+
+		// rammed, both crash and then recover
+		output = Do( "collide AICar EnemyBike 60", "frames 1", "show EnemyBike", "show AICar" );
 		Assert.Equal( 2, output.Split( "animation crash" ).Length - 1 );
 		Assert.Contains( "animation drive-loop", Do( "frames 300", "show EnemyBikeRider" ) );
 	}
@@ -179,7 +182,7 @@ public class RaceTests : GameTest
 	{
 		PlayerPrefs.SetInt( "Player Score", 5000 );
 		Start( "race", "frames 1" );
-		Do( ThreeLaps( "EnemyBike" ) );
+		Do( ThreeLaps( "EnemyBike" ).Append( "trigger EnemyBike Waypoint0" ).ToArray() );
 		var output = Do( ThreeLaps( "player" ).Concat( new[] { "frames 1", "screen", "prefs" } ).ToArray() );
 		Assert.Contains( "label SCORE  1000", output );
 		Assert.DoesNotContain( "HIGH SCORE!", output );

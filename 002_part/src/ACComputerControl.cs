@@ -776,7 +776,7 @@ public class ACComputerControl : MonoBehaviour
     {
         int wayCount = waypoints.length;
 
-        return currentWaypoint > -1 && currentWaypoint < wayCount;
+        return GetTrackWaypoint() > -1 && GetTrackWaypoint() < wayCount;
     }
 
     public virtual void Activate()
