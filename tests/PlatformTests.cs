@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using GamesPlatformService;
 using Xunit;
 
@@ -33,10 +34,34 @@ public class PlatformTests : GameTest
 		Assert.Contains( "Session created: True", output );
 		Assert.Contains( "button End Session", output );
 
-		output = Do( "click End Session", "wait", "screen" );
+		// the end time goes in UTC, wherever the device is
+		var zone = Environment.GetEnvironmentVariable( "TZ" );
+		Environment.SetEnvironmentVariable( "TZ", "Asia/Tokyo" );
+		TimeZoneInfo.ClearCachedData();
+		try
+		{
+			output = Do( "click End Session", "wait", "screen" );
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable( "TZ", zone );
+			TimeZoneInfo.ClearCachedData();
+		}
 		Assert.Contains( "Session ended", output );
-		Assert.Matches( "session [0-9]+ ended", output );
+		var ended = long.Parse( Regex.Match( output, "session [0-9]+ ended at /Date\\(([0-9]+)\\)/" ).Groups[1].Value );
+		Assert.InRange( DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - ended, 0, 60000 );
 		Assert.DoesNotContain( "button", output );
+	}
+
+	[Fact]
+	public void P1_ASessionRefusedWithViolationsReportsFailure()
+	{
+		StartScreen();
+		bool? made = null;
+		GamesPlatform.instance.createSession( -1, 0, ok => made = ok );
+		Do( "wait" );
+		Assert.False( made );
+		Assert.Equal( GamesPlatform.ViolationType.MinValue, Assert.Single( GamesPlatform.instance.lastViolations ).type );
 	}
 
 	[Fact]
@@ -114,9 +139,14 @@ public class PlatformTests : GameTest
 	public void P8_AFacebookUserNeedsTheUnsetToken()
 	{
 		StartScreen();
-		var output = Do( "click Get Facebook App User", "wait", "click Get Facebook App User Login", "wait" );
-		Assert.Equal( 2, output.Split( "violations: 1" ).Length - 1 );
-		Assert.Contains( "\"Violations\":[{\"Entity\":\"AccessToken\",\"Type\":1", output );
+		var output = Do( "click Get Facebook App User", "wait" );
+		Assert.Contains( "violations: 1", output );
+		// the request with its token and the answer are not written to the log
+		Assert.DoesNotContain( "response: ", output );
+		var violation = Assert.Single( GamesPlatform.instance.lastViolations );
+		Assert.Equal( "AccessToken", violation.entity );
+		Assert.Equal( GamesPlatform.ViolationType.Required, violation.type );
+		Assert.Contains( "violations: 1", Do( "click Get Facebook App User Login", "wait" ) );
 	}
 
 	[Fact]
@@ -124,10 +154,14 @@ public class PlatformTests : GameTest
 	{
 		StartScreen();
 		LogIn();
-		Assert.Contains( "got app user data: some data here", Do( "click Put App User Data", "wait", "click Get App User Data", "wait" ) );
+		// no data stored yet: the service answers a null value
+		Assert.Contains( "got app user data: ", Do( "frames 1", "click Get App User Data", "wait" ) );
+		var output = Do( "click Put App User Data", "wait", "click Get App User Data", "wait" );
+		Assert.Contains( "got app user data: some data here", output );
+		Assert.DoesNotContain( "response: ", output );
 		Assert.Contains( "put facebook auth mode. appUserId: ", Do( "click Put Facebook Auth Mode", "wait" ) );
 		Assert.Contains( "tracked app user level", Do( "click Track App User Level", "wait" ) );
-		var output = Do( "click Put App User Balance", "wait", "click Get App User Balance", "wait", "click Get App User Balance Changes", "wait" );
+		output = Do( "click Put App User Balance", "wait", "click Get App User Balance", "wait", "click Get App User Balance Changes", "wait" );
 		Assert.Contains( "get app user balance: <GamesPlatform+AppUserBalanceDCv1>: currencyId: 321, currentBalance: 12.5", output );
 		Assert.Contains( "get app user balance changes: 1", output );
 
@@ -142,7 +176,7 @@ public class PlatformTests : GameTest
 		StartScreen();
 		string data = "unset";
 		GamesPlatform.instance.getAppUserData( d => data = d );
-		Assert.Contains( "error: ", Do( "wait" ) );
+		Do( "wait" );
 		Assert.Null( data );
 
 		var item = new GamesPlatform.CustomItemValidationDCv1();

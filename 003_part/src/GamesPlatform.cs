@@ -46,10 +46,9 @@ public class GamesPlatform : P31RestKit
 		public static long toEpochTime( DateTime self )
 		{
 			var baseDate = new DateTime( 1970, 1, 1, 0, 0, 0, DateTimeKind.Utc );
-			// DateTime subtraction ignores Kind, so the result is true epoch time only when self
-			// is already UTC. Convert.ToInt64 rounds to the nearest millisecond, so 1970-01-01
-			// 00:00:01.5 UTC gives 1500.
-			return Convert.ToInt64( ( self - baseDate ).TotalMilliseconds );
+			// A local time is turned into UTC first. Convert.ToInt64 rounds to the nearest
+			// millisecond, so 1970-01-01 00:00:01.5 UTC gives 1500.
+			return Convert.ToInt64( ( self.ToUniversalTime() - baseDate ).TotalMilliseconds );
 		}
 	}
 	#endregion
@@ -762,7 +761,7 @@ public class GamesPlatform : P31RestKit
 		
 		_send( "Tracking/Session/Get", body, ( error, ht ) =>
 		{
-			if( ht != null )
+			if( ht != null && ht["Session"] is Hashtable )
 			{
 				var session = ht["Session"] as Hashtable;
 				// Success requires the response to carry Session.SessionId. The session found here
@@ -1132,10 +1131,6 @@ public class GamesPlatform : P31RestKit
 	
 	public void getFacebookAppUser( string accessToken, Action<CreateAppUserFacebookResultDCv1> completionHandler )
 	{
-		// This sets logging for this request and every later one on the instance; nothing here
-		// turns it off again.
-		logErrorsAndRequestBody = true;
-		
 		var request = new CreateAppUserFacebookRequestDCv1();
 		request.loginType = LoginType.Facebook;
 		request.accessToken = accessToken;
@@ -1230,8 +1225,6 @@ public class GamesPlatform : P31RestKit
 	
 	public void putAppUserData( string data, Action completionHandler )
 	{
-		logErrorsAndRequestBody = true;
-		
 		var body = new Hashtable()
 		{
 			{ "AppUserData", data }
@@ -1246,12 +1239,11 @@ public class GamesPlatform : P31RestKit
 	
 	public void getAppUserData( Action<string> completionHandler )
 	{
-		logErrorsAndRequestBody = true;
-		
 		_send( "Publisher/App/User/Data/Get", null, ( error, ht ) =>
 		{
-			// The data comes back as a string. A response without the key reports null.
-			if( ht != null && ht.ContainsKey( "AppUserData" ) )
+			// The data comes back as a string. A response without the key, or with a null value,
+			// reports null.
+			if( ht != null && ht.ContainsKey( "AppUserData" ) && ht["AppUserData"] != null )
 				completionHandler( ht["AppUserData"].ToString() );
 			else
 				completionHandler( null );
@@ -1261,8 +1253,6 @@ public class GamesPlatform : P31RestKit
 	
 	public void putFaceBookAuthenticationMode( string accessToken, Action<string> completionHandler )
 	{
-		logErrorsAndRequestBody = true;
-		
 		var request = new CreateAppUserFacebookRequestDCv1();
 		request.loginType = LoginType.Facebook;
 		request.accessToken = accessToken;

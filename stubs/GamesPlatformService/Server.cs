@@ -48,7 +48,7 @@ namespace GamesPlatformService
 			public List<JsonObject> changes = new List<JsonObject>();
 		}
 
-		const int Required = 1, InvalidFormat = 6, Unavailable = 7, DoesNotExist = 8;
+		const int Required = 1, MinValue = 5, InvalidFormat = 6, Unavailable = 7, DoesNotExist = 8;
 		const string LoginPath = "Publisher/App/User/Login/Get";
 		static readonly JsonSerializerOptions _json = new JsonSerializerOptions() { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
@@ -130,7 +130,7 @@ namespace GamesPlatformService
 				{ LoginPath, login },
 				{ "Publisher/App/User/Logout/Get", logout },
 				{ "Publisher/App/User/Data/Put", putData },
-				{ "Publisher/App/User/Data/Get", c => c.user.data == null ? new JsonObject() : new JsonObject { ["AppUserData"] = c.user.data } },
+				{ "Publisher/App/User/Data/Get", c => new JsonObject { ["AppUserData"] = c.user.data } },
 				{ "Publisher/App/User/AuthMode/Facebook/Put", putFacebookAuthMode },
 				{ "Publisher/App/User/Level/Put", putLevel },
 				{ "Publisher/App/User/Balance/Put", putBalance },
@@ -266,6 +266,9 @@ namespace GamesPlatformService
 		#region Sessions
 		JsonObject startSession( Call c )
 		{
+			var bad = new[] { "PublisherId", "AppId" }.FirstOrDefault( k => !( num( c.body[k] ) >= 0 ) );
+			if( bad != null )
+				return violation( bad, MinValue, bad + " must be a number of 0 or more" );
 			var id = ++_lastSessionId;
 			_sessions[id] = true;
 			print( string.Format( "session {0} started PublisherId={1} AppId={2}", id, show( c.body["PublisherId"] ), show( c.body["AppId"] ) ) );
@@ -281,7 +284,7 @@ namespace GamesPlatformService
 				return violation( "SessionId", DoesNotExist, "no open session " + id );
 
 			_sessions[id.Value] = false;
-			print( "session " + id + " ended" );
+			print( "session " + id + " ended at " + show( c.body["SessionEndTimeUtc"] ) );
 			return new JsonObject();
 		}
 
