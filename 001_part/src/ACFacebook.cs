@@ -39,11 +39,7 @@ public class ACFacebook : MonoBehaviour
 	void Start () 
 	{
 		// register for event
-		SocialNetworkingManager.facebookReceivedCustomRequest += delegate(object result)
-		{
-			// Logs every custom request result for as long as the handler stays registered.
-			ResultLogger.logObject(result);
-		};
+		SocialNetworkingManager.facebookReceivedCustomRequest += facebookReceivedCustomRequest;
 		
 		// init the plugin
 		// 1) login with your public facebook app id
@@ -51,6 +47,17 @@ public class ACFacebook : MonoBehaviour
 		
 		// init the textures
 		initGUIElements();
+	}
+	
+	// Logs every custom request result while this screen is loaded.
+	void facebookReceivedCustomRequest(object result)
+	{
+		ResultLogger.logObject(result);
+	}
+	
+	void OnDestroy()
+	{
+		SocialNetworkingManager.facebookReceivedCustomRequest -= facebookReceivedCustomRequest;
 	}
 	
 	/// <summary>

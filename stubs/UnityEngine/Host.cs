@@ -179,6 +179,8 @@ namespace UnityEngine
 			{
 				foreach (var child in go.transform.children.ToArray())
 					DestroyNow(child.gameObject);
+				foreach (var b in go.components.OfType<MonoBehaviour>().Where(b => b.awoken).ToArray())
+					Call(b, "OnDestroy", null, false);
 				foreach (var c in go.components)
 					c.destroyed = true;
 				go.transform.parent?.children.Remove(go.transform);
