@@ -23,7 +23,8 @@ public class MenuTests : GameTest
 		Start( "menu", "click playGameTexture" );
 		Assert.Contains( "bike1 active True", Do( "show bike1" ) );
 		Assert.Contains( "bike2 active True", Do( "click nextTexture", "show bike2" ) );
-		Assert.Contains( "bike1 active True", Do( "swipe -40", "frames 1", "show bike1" ) );
+		// one swipe, over two frames, moves one bike on
+		Assert.Contains( "bike1 active True", Do( "swipe -40", "swipe -40", "frames 1", "show bike1" ) );
 		Assert.Contains( "bike2 active True", Do( "swipe 40", "frames 1", "show bike2" ) );
 		Assert.Contains( "i\tselectedCar\t1", Do( "click backTexture", "click selectLevelTexture", "prefs" ) );
 	}

@@ -21,13 +21,25 @@ public class RaceTests : GameTest
 	}
 
 	[Fact]
+	public void R1_ARespawnPointThatAppearsLaterGetsTheBike()
+	{
+		Start( "race" );
+		Object.Destroy( GameObject.Find( "Respawn" ) );
+		var output = Do( "frames 2", "show player" );
+		Assert.Contains( "no object player", output );
+		Assert.DoesNotContain( "Error", output );
+		new GameObject( "Respawn" ) { tag = "Respawn" };
+		Assert.Contains( "Bike(Clone) active True", Do( "frames 1", "show player" ) );
+	}
+
+	[Fact]
 	public void R2_ThrottleBrakeReverseCoastAndSteering()
 	{
 		// the enemy bike sent four gates ahead, off the start straight, so that it does not fight
 		Start( "race", "frames 1", "trigger EnemyBike Waypoint0", "trigger EnemyBike Waypoint1", "trigger EnemyBike Waypoint2", "trigger EnemyBike Waypoint3", "touch throttleTexture" );
 		Assert.Contains( "velocity (0, 0, 0)", Do( "frames 175", "show player" ) );
 		Assert.Contains( "text speedText: 199", Do( "frames 460", "screen" ) );
-		Assert.Contains( "text speedText: 182", Do( "release throttleTexture", "frames 60", "screen" ) );
+		Assert.Contains( "text speedText: 185", Do( "release throttleTexture", "frames 60", "screen" ) );
 		Assert.Contains( "animation stoppie 180", Do( "touch brakeTexture", "frames 10", "show Rider" ) );
 		var output = Do( "frames 290", "screen", "show Rider" );
 		Assert.Contains( "text speedText: -5", output );
@@ -134,6 +146,30 @@ public class RaceTests : GameTest
 	}
 
 	[Fact]
+	public void R8_AStuntDrawsAnyOfTheEnemysTricks()
+	{
+		Start( "race", "frames 240" );
+		var output = Do( Enumerable.Repeat( new[] { "trigger EnemyBike StuntTrigger", "show EnemyBikeRider", "frames 130" }, 6 ).SelectMany( c => c ).ToArray() );
+		Assert.Contains( "animation trick-superman", output );
+		Assert.Contains( "animation trick-nohands", output );
+	}
+
+	[Fact]
+	public void R8_AComputerCarChecksOffEachWaypointOnceALap()
+	{
+		Start( "race", "frames 1" );
+		var car = (ACComputerCheckpoints)GameObject.Find( "AICar" ).AddComponent( typeof( ACComputerCheckpoints ) );
+		var cubes = Enumerable.Range( 0, 20 ).Select( i => (Collider)new GameObject( "Cube" ).AddComponent( typeof( Collider ) ) ).ToArray();
+		foreach( var cube in cubes )
+			car.OnTriggerEnter( cube );
+		Assert.All( cubes, cube => Assert.Equal( "Cube1", cube.gameObject.name ) );
+		// the twentieth waypoint ends the lap, so the next lap checks them off again
+		foreach( var cube in cubes )
+			car.OnTriggerEnter( cube );
+		Assert.All( cubes, cube => Assert.Equal( "Cube2", cube.gameObject.name ) );
+	}
+
+	[Fact]
 	public void R9_AHardCollisionThrowsARagdollAndEndsTheGame()
 	{
 		Start( "race", "axis Vertical 1", "frames 240" );
@@ -149,7 +185,8 @@ public class RaceTests : GameTest
 	public void R10_PauseFreezesTheRaceShowsTheBannerAndResumes()
 	{
 		Start( "race", "axis Vertical 1", "frames 240" );
-		var output = Do( "touch pauseTexture", "frames 2", "screen" );
+		// another finger on the screen, listed after the pause touch
+		var output = Do( "touch pauseTexture", "touch throttleTexture", "frames 2", "screen" );
 		Assert.Contains( "MobclixAndroid.showBanner", output );
 		Assert.Contains( "button resumeGameTexture", output );
 		var paused = Do( "show player" );
@@ -157,7 +194,9 @@ public class RaceTests : GameTest
 
 		Assert.Contains( "MobclixAndroid.hideBanner", Do( "click resumeGameTexture" ) );
 		Assert.NotEqual( paused, Do( "frames 1", "show player" ) );
-		Assert.Contains( "position (0, 0, 0)", Do( "release pauseTexture", "press Pause", "click restartGameTexture", "frames 1", "show player" ) );
+		// lifted, then tapped again, it pauses again
+		Assert.Contains( "button resumeGameTexture", Do( "release pauseTexture", "release throttleTexture", "frames 1", "touch pauseTexture", "frames 2", "screen" ) );
+		Assert.Contains( "position (0, 0, 0)", Do( "release pauseTexture", "click restartGameTexture", "frames 1", "show player" ) );
 		Assert.Contains( "label Your Points", Do( "press Pause", "click mainMenuTexture", "frames 1", "screen" ) );
 	}
 
@@ -234,6 +273,9 @@ public class RaceTests : GameTest
 	{
 		PlayerPrefs.SetInt( "selectedCar", 2 );
 		Assert.Contains( "Car(Clone) active True position (0, 0, 0) rotation (0, 0, 0)", Start( "race", "axis Vertical 1", "frames 60", "show player" ) );
+		// fixZaxis holds the roll within 10 degrees of the start
+		GameObject.FindWithTag( "player" ).transform.rotation = Quaternion.Euler( 0, 0, 30 );
+		Assert.Contains( "rotation (0, 0, 9)", Do( "frames 1", "show player" ) );
 		Assert.Contains( "139.21114", Do( "send Countdown setgo", "frames 1" ) );
 		Assert.DoesNotContain( "rotation (0, 0, 0)", Do( "axis Horizontal 1", "frames 20", "show player" ) );
 		var output = Do( "axis Horizontal 0", "frames 400", "show player" );

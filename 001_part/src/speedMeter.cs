@@ -47,6 +47,8 @@ public class speedMeter : MonoBehaviour
 		//Make sure we still have a reference to the player
 		if( player == null)
 			player = GameObject.FindWithTag("player");
+		if( player == null)
+			return;
 		
 		// reposition speed meter dial
 		dialPos.x = Screen.width/2 - 110*resolutionMultiplier;

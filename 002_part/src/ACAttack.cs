@@ -69,7 +69,7 @@ public class ACAttack : MonoBehaviour {
 		{
 			m_AudioSource.Stop();				//Not sure why this is here, but it doesn't hurt
 			
-			if (5 == m_iHitPoints)	// first hit
+			if (m_HitPoints == m_iHitPoints)	// first hit
 			{
 				animation.CrossFade("drive-hit1");	// drive-hit1 plays the fall animation for the biker
 			}

@@ -9,7 +9,7 @@ public class ACComputerCheckpoints : MonoBehaviour {
 	
 	public ACComputerCheckpoints()
 	{
-		lap = 1;
+		lap = 0;
 		waypointLength = 20;
 	}
 	
@@ -45,7 +45,7 @@ public class ACComputerCheckpoints : MonoBehaviour {
 			checkpoints++; 
 		}
 		
-		if (checkpoints >= waypointLength && checkpoints > 20)
+		if (checkpoints >= waypointLength)
 		{
 			checkpoints = 0;
 			lap++;

@@ -109,7 +109,7 @@ public class ACComputerControl : MonoBehaviour
         if ((waypoints[lapwayCompare] as Transform).collider == other)
         {
             if (forwards) currentWaypoint++;
-            else currentWaypoint--;
+            else if (--currentWaypoint < 0) currentWaypoint = waypoints.length - 1;
         }            
 
         if (currentWaypoint >= waypoints.length * lap) lap++;
@@ -188,7 +188,7 @@ public class ACComputerControl : MonoBehaviour
         float curDrag = GetComponent<Rigidbody>().drag;
 
         float timeScale = Time.deltaTime / crashDragTime;
-        float dragVel = curDrag * timeScale;
+        float dragVel = timeScale;
 
         GetComponent<Rigidbody>().drag = Mathf.Min(curDrag + dragVel, 1.0f);
     }
@@ -390,7 +390,7 @@ public class ACComputerControl : MonoBehaviour
 
     public virtual float GetSpeed(Rigidbody body)
     {
-        return transform.InverseTransformDirection(body.velocity).z * 3600.0f / 1000.0f;
+        return body.transform.InverseTransformDirection(body.velocity).z * 3600.0f / 1000.0f;
     }
 
     // return the index of the next waypoint

@@ -50,11 +50,13 @@ public class ACEnemy : MonoBehaviour {
 	
 	private ACPlayer playerScript;
 	private ACAttack attackScript;
+	private Texture m_HealthBarFull;
 	
 	// Use this for initialization
 	public virtual void Awake () {
 		m_iHitPoints = m_HitPoints;
 		animation.Play("mount-bike");
+		m_HealthBarFull = m_HealthBar.renderer.material.mainTexture;
 	}
 	
 	public virtual void Start() {
@@ -100,7 +102,7 @@ public class ACEnemy : MonoBehaviour {
 	public virtual void OnStuntTrigger() {
 		if(!isTricking)
 		{
-			curTrick = (string)tricks[Random.Range(0,tricks.Length-1)];
+			curTrick = (string)tricks[Random.Range(0,tricks.Length)];
 			if(animation[curTrick] && !animation.IsPlaying(curTrick))
 			{
 				animation.CrossFade(curTrick);
@@ -127,6 +129,8 @@ public class ACEnemy : MonoBehaviour {
 	
 	// Update is called once per frame
 	public virtual void Update () {
+		if(playerScript == null && !GameObject.FindWithTag("player"))
+			return;
 		if(playerScript == null)
 			playerScript = GameObject.FindWithTag("player").GetComponent(typeof(ACPlayer)) as ACPlayer;
 		if(attackScript == null)
@@ -147,6 +151,7 @@ public class ACEnemy : MonoBehaviour {
 					m_bCrashed = false;
 					transform.parent.rigidbody.drag = 0.1f;
 					m_iHitPoints = m_HitPoints;
+					m_HealthBar.renderer.material.mainTexture = m_HealthBarFull;
 					m_HealthBar.renderer.enabled = true;
 					respawnCount--;
 				}
@@ -158,6 +163,7 @@ public class ACEnemy : MonoBehaviour {
 					m_bRecovering = false;
 				    transform.parent.rigidbody.drag = 0.1f;
 					m_iHitPoints = m_HitPoints;
+					m_HealthBar.renderer.material.mainTexture = m_HealthBarFull;
 					m_HealthBar.renderer.enabled = true;
 				} else {
 					return;

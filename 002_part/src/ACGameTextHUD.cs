@@ -43,7 +43,7 @@ public class ACGameTextHUD : MonoBehaviour {
                 GUI.Label(new Rect (-320, 2, 200, 80),"SCORE "+rankScript.playerScore, hudStyle);
 			
 		GUI.Label(new Rect (120, 2, 200, 80),Mathf.Floor(rankScript.m_fCheckpointTime).ToString(), hudStyle);
-                GUI.Label(new Rect (425, 2, 200, 80),"POSITION "+rankScript.carp.posi.ToString()+"/"+rankScript.arrayLen.ToString(), hudStyle);
+                if (rankScript.carp) GUI.Label(new Rect (425, 2, 200, 80),"POSITION "+rankScript.carp.posi.ToString()+"/"+rankScript.arrayLen.ToString(), hudStyle);
     
 
      }

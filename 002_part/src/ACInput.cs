@@ -125,7 +125,7 @@ public class ACInput : MonoBehaviour
                 this.nextVert--;
             if (this.nextVert != previousVert)
             {
-                this.lastVert = this.nextVert;
+                this.lastVert = this.vert;
                 this.vertStep = 0;
             }
 
@@ -157,6 +157,7 @@ public class ACInput : MonoBehaviour
         this.lastPause = this.pause;
         if (this.pauseObject.IsActive())
             return;
+        this.pause = false;
         var touches = Input.touches;
         for (int i = 0; i < touches.Length; i++)
         {
@@ -182,8 +183,6 @@ public class ACInput : MonoBehaviour
                         this.nitro = true;
                     if (this.IsWithinRect(touch.position, this.pauseRect))
                         this.pause = true;
-                    else
-                        this.pause = false;
                     break;
             }
         }

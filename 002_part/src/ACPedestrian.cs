@@ -59,7 +59,7 @@ public class ACPedestrian : MonoBehaviour
     
     public virtual void OnTriggerEnter(Collider other)
     {
-        if ((waypoints[this.currentWaypoint] as Transform).collider == other)
+        if (this.IsCurWayValid() && (waypoints[this.currentWaypoint] as Transform).collider == other)
             if (this.forwards)
                 this.currentWaypoint++;
             else

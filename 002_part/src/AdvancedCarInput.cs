@@ -191,7 +191,7 @@ public class AdvancedCarInput : MonoBehaviour
 			
 			if(nextVert != currentVert)
 			{
-				lastVert = nextVert;
+				lastVert = vert;
 				vertStep = 0;
 			}
 			
@@ -251,12 +251,13 @@ public class AdvancedCarInput : MonoBehaviour
 		nitro = false;
 		cameraPosition = false;
 		
-		// pause is not cleared with the others. It keeps its last value until an active touch
-		// overwrites it, so GetPause reports one edge per press.
+		// pause is cleared only once the pause menu is closed, so a press held through the menu
+		// gives no second edge.
 		lastPause = pause;
 		// While the pause menu or game over screen is up, every button reads false and the
 		// accelerometer filter is not advanced.
 		if(pauseObject.IsActive() || pauseObject.IsGameOver()) return;
+		pause = false;
 		
 		//poll touches
 		foreach (Touch touch in Input.touches)
@@ -275,11 +276,8 @@ public class AdvancedCarInput : MonoBehaviour
 					nitro = true;
 				if(IsWithinRect(touch.position, cameraRect))
 					cameraPosition = true;
-				// Each active touch overwrites pause, so the last touch in the list decides.
 				if(IsWithinRect(touch.position, pauseRect))
 					pause = true;
-				else
-					pause = false;
 			}
 		} 
 		//next, check key input if possible

@@ -134,7 +134,7 @@ public class BasicCarInput : MonoBehaviour
 			
 			if(nextVert != currentVert)
 			{
-				lastVert = nextVert;
+				lastVert = vert;
 				vertStep = 0;
 			}
 			
@@ -171,7 +171,8 @@ public class BasicCarInput : MonoBehaviour
 	
 	public virtual void UpdateInput()
 	{
-		// pause is not cleared here, so GetPause sees one edge per press.
+		// pause is cleared only once the pause menu is closed, so a press held through the menu
+		// gives no second edge.
 		throttle = false;
 		brake = false;
 		attack = false;
@@ -182,6 +183,7 @@ public class BasicCarInput : MonoBehaviour
 		// Only the pause menu blocks input here. While it is open, buttons read false and the
 		// filter holds.
 		if(pauseObject.IsActive()) return;
+		pause = false;
 		
 		//poll touches
 		foreach (Touch touch in Input.touches)
@@ -198,11 +200,8 @@ public class BasicCarInput : MonoBehaviour
 					trick = true;
 				if(IsWithinRect(touch.position, nitroRect))
 					nitro = true;
-				// Each active touch overwrites pause, so the last touch in the list decides.
 				if(IsWithinRect(touch.position, pauseRect))
 					pause = true;
-				else
-					pause = false;
 			}
 		}
 		

@@ -60,23 +60,23 @@ public class SmoothFollowNew : MonoBehaviour
 		// line throws.
 		input = ((ACInput)((GameObject)GameObject.FindWithTag("Input")).GetComponent(typeof(ACInput)));
 		spawn = GameObject.FindWithTag("Respawn");
+		if (debugMode)
+		{
+			carspawnPrefab = playerBikes[bikeIndex];
+		}
+		else
+		{
+			int selectedCar = PlayerPrefs.GetInt("selectedCar");
+			// The saved choice is 1-based: a stored 1 picks playerBikes[0].
+			carspawnPrefab = playerBikes[selectedCar - 1];
+		}
+		// Falls back to the first bike only when the chosen array slot is empty.
+		if ((UnityEngine.Object)carspawnPrefab == (UnityEngine.Object)null)
+		{
+			carspawnPrefab = playerBikes[0];
+		}
 		if ((UnityEngine.Object)spawn != (UnityEngine.Object)null)
 		{
-			if (debugMode)
-			{
-				carspawnPrefab = playerBikes[bikeIndex];
-			}
-			else
-			{
-				int selectedCar = PlayerPrefs.GetInt("selectedCar");
-				// The saved choice is 1-based: a stored 1 picks playerBikes[0].
-				carspawnPrefab = playerBikes[selectedCar - 1];
-			}
-			// Falls back to the first bike only when the chosen array slot is empty.
-			if ((UnityEngine.Object)carspawnPrefab == (UnityEngine.Object)null)
-			{
-				carspawnPrefab = playerBikes[0];
-			}
 			instanitedCar = (GameObject)Instantiate((UnityEngine.Object)carspawnPrefab, spawn.transform.position, spawn.transform.rotation);
 			target = instanitedCar.transform;
 		}

@@ -4,27 +4,27 @@ using UnityEngine;
 [Serializable]
 public class fixZaxis : MonoBehaviour {
     public float rot;
-    public void start()
+    public void Start()
     {
-        rot=transform.rotation.z;
+        rot=transform.eulerAngles.z;
     }
 	public void Update () {
 	   
 	    // The value is reset to 9 beyond rot rather than 10, so the clamp does not fire again on
 	    // the next frame.
-	    if(transform.rotation.z>rot+10)
+	    if(Mathf.DeltaAngle(rot, transform.eulerAngles.z)>10)
 	    {
 	        float newrot=rot+9;
-	        Quaternion quart=transform.rotation;
+	        Vector3 quart=transform.eulerAngles;
 	        quart.z=newrot;
-	        transform.rotation=quart;
+	        transform.rotation=Quaternion.Euler(quart);
 	    }
-	    if(transform.rotation.z<rot-10)
+	    if(Mathf.DeltaAngle(rot, transform.eulerAngles.z)<-10)
 	    {
 	        float newrott=rot-9;
-	        Quaternion quart2=transform.rotation;
+	        Vector3 quart2=transform.eulerAngles;
 	        quart2.z=newrott;
-	        transform.rotation=quart2;
+	        transform.rotation=Quaternion.Euler(quart2);
 	    }
 
 	}

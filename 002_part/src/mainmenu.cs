@@ -80,6 +80,7 @@ public class mainmenu : MonoBehaviour {
 
 	private bool creditsDisplay = false;
 	private bool carselection = false;
+	private bool swiped = false; //a swipe counts once, until the touch ends
 	private bool levelselection = false;
 	private int steer = 0;
 	private int mainState = 0;
@@ -1002,20 +1003,23 @@ public class mainmenu : MonoBehaviour {
 
 	public bool GetSwipe(string dir) {
 	    if ( Input.touchCount > 0 ) {
-	    	if ( Input.GetTouch( 0 ).phase == TouchPhase.Moved ) {
+	    	if ( Input.GetTouch( 0 ).phase == TouchPhase.Moved && !swiped ) {
 
 	    		float swipeD = Input.GetTouch( 0 ).deltaPosition.sqrMagnitude;
 
 	    		if (swipeD > swipeDistance * swipeDistance) {
 	    			if ( dir == "Next" && Input.GetTouch( 0 ).deltaPosition.x < 0) {
+	    				swiped = true;
 	    				return true;
 	    			}
 	    			if ( dir == "Back" && Input.GetTouch( 0 ).deltaPosition.x > 0 ) {
+	    				swiped = true;
 	    				return true;
 	    			}
 	    		}
 	    	}
 	    }
+	    else swiped = false;
 	    return false;
 	}
 

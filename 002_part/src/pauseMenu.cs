@@ -98,7 +98,7 @@ private  bool showAdsOnPause;
   public  void Update () {
      if (playerCar == null) {
                 playerCar = GameObject.FindWithTag("player");
-                carp = playerCar.GetComponentInChildren(typeof(playerCheckpoints)) as playerCheckpoints;
+                if (playerCar) carp = playerCar.GetComponentInChildren(typeof(playerCheckpoints)) as playerCheckpoints;
             } else if (carp && !displayRaceOVer && (lapCount == carp.GetLap() - 1)) {
                 onRaceOver();
                 ranking levelRanking = (ranking)GameObject.FindWithTag("level control").GetComponent(typeof(ranking));

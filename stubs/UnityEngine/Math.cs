@@ -297,13 +297,14 @@ namespace UnityEngine
 		internal static float Clamp01(float value) => Clamp(value, 0, 1);
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 
-		public static float LerpAngle(float a, float b, float t)
+		// The shortest turn from current to target, in -180..180.
+		public static float DeltaAngle(float current, float target)
 		{
-			float delta = ((b - a) % 360 + 360) % 360;
-			if (delta > 180)
-				delta -= 360;
-			return a + delta * Clamp01(t);
+			float delta = ((target - current) % 360 + 360) % 360;
+			return delta > 180 ? delta - 360 : delta;
 		}
+
+		public static float LerpAngle(float a, float b, float t) => a + DeltaAngle(a, b) * Clamp01(t);
 
 		public static float SmoothStep(float from, float to, float t)
 		{
