@@ -1,4 +1,4 @@
-// A stand-in for the Games Platform REST service that 003_part/src/GamesPlatform.cs posts to: a small
+// A stand-in for the Games Platform REST service that game/GamesPlatform.cs posts to: a small
 // game server on this machine. Its store (categories, items, currencies, currency adjustments) comes
 // from data.json beside it; sessions, app users, their tokens and data, and the tracked events and
 // purchases are kept in memory. Every answer is computed from the request and that state.
