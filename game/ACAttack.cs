@@ -320,7 +320,7 @@ public class ACAttack : MonoBehaviour {
 		}
 		
 		int enemyLayer = LayerMask.NameToLayer("Computer");
-		ACPlayer player = (ACPlayer)transform.parent.GetComponent(typeof(ACPlayer)) as ACPlayer;
+		ACPlayer player = transform.parent.GetComponent(typeof(ACPlayer)) as ACPlayer;
 		
 		if (input.GetAttack())	// Can only attack when we have finished our previous attack
 		{
@@ -368,7 +368,7 @@ public class ACAttack : MonoBehaviour {
 				// if there is someone within range, do the attack
 				if (distance < radius)
 				{			
-					ACEnemy biker = (ACEnemy)enemy.GetComponentInChildren(typeof(ACEnemy)) as ACEnemy;
+					ACEnemy biker = enemy.GetComponentInChildren(typeof(ACEnemy)) as ACEnemy;
 					biker.OnHit();
 					m_bHasHitEnemy = true;
 					
@@ -422,15 +422,15 @@ public class ACAttack : MonoBehaviour {
 				if (input.GetTrick())
 				{
 					// Pick our trick
-					float trickIndex = Random.Range(0, tricks.Length);
+					int trickIndex = Random.Range(0, tricks.Length);
 					
-					if (animation[tricks[(int)trickIndex]])
+					if (animation[tricks[trickIndex]])
 					{			
 						m_bIsTricking = true;
-						trickAnim = tricks[(int)trickIndex];
+						trickAnim = tricks[trickIndex];
 						
-						m_iTrickScore = (int)(animation[tricks[(int)trickIndex ]].length * m_TrickScorePerSecond);
-						animation.CrossFade(tricks[(int)trickIndex]);
+						m_iTrickScore = (int)(animation[tricks[trickIndex]].length * m_TrickScorePerSecond);
+						animation.CrossFade(tricks[trickIndex]);
 						m_AudioSource.clip =  m_TrickClip;
 						m_AudioSource.Play();
 						
@@ -621,7 +621,7 @@ public class ACAttack : MonoBehaviour {
 
 	public virtual bool  IsTurning ()
 	{
-		return !((0 == Input.GetAxis("Horizontal")));
+		return 0 != Input.GetAxis("Horizontal");
 	}
 
 	public virtual void  AwardPoints ( int iPoints )

@@ -102,7 +102,7 @@ public class ACEnemy : MonoBehaviour {
 	public virtual void OnStuntTrigger() {
 		if(!isTricking)
 		{
-			curTrick = (string)tricks[Random.Range(0,tricks.Length)];
+			curTrick = tricks[Random.Range(0,tricks.Length)];
 			if(animation[curTrick] && !animation.IsPlaying(curTrick))
 			{
 				animation.CrossFade(curTrick);

@@ -54,8 +54,8 @@ public class ACInput : MonoBehaviour
             Debug.LogError("ACInput: trickTexture not assigned");
         if (null == nitroTexture)
             Debug.LogError("ACInput: nitroTexture not assigned");
-        float scaleX = (float) Screen.width / (float) 960;
-        float scaleY = (float) Screen.height / (float) 640;
+        float scaleX = Screen.width / 960f;
+        float scaleY = Screen.height / 640f;
         float scale = 0;
         if (scaleX < scaleY)
             scale = scaleX;

@@ -16,7 +16,7 @@ public class ACLevel : MonoBehaviour
         this.player = GameObject.FindWithTag("player");
     }
     
-    public virtual void Update() => this.transform.position = Vector3.SmoothDamp(this.transform.position, this.parent.position, ref this.velocity, (float) 0.01);
+    public virtual void Update() => this.transform.position = Vector3.SmoothDamp(this.transform.position, this.parent.position, ref this.velocity, 0.01f);
 
     public virtual void Main() {}
 }

@@ -44,7 +44,7 @@ public class ACPedestrian : MonoBehaviour
 
     public virtual void GetWaypoints()
     {
-        Array children = (Array) (System.Array) this.waypointContainer.GetComponentsInChildren(typeof(Transform));
+        Array children = (Array) this.waypointContainer.GetComponentsInChildren(typeof(Transform));
         waypoints = new Array();
         foreach (object child in children)
         {
@@ -68,7 +68,7 @@ public class ACPedestrian : MonoBehaviour
     
     public virtual void OnCollisionEnter(Collision other)
     {
-        if ((bool) other.rigidbody && !this.isDead)
+        if (other.rigidbody && !this.isDead)
         {
             this.isDead = true;
             this.Ragdoll();
@@ -96,7 +96,7 @@ public class ACPedestrian : MonoBehaviour
     {
         RaycastHit hit;
         hit = default(RaycastHit);
-        int layerMask = 1 << (LayerMask.NameToLayer("Pedestrian") & 31);
+        int layerMask = 1 << LayerMask.NameToLayer("Pedestrian");
         layerMask = ~layerMask;
         if (Physics.Raycast(this.transform.position, -Vector3.up, out hit, float.PositiveInfinity, layerMask))
         {

@@ -28,9 +28,9 @@ public class ACPlayer : MonoBehaviour
         this.m_Camera = GameObject.FindWithTag("MainCamera").camera;
         if (m_Camera == null)
             print("Could not find object with tag \"MainCamera\"");
-        this.m_Attack = ((ACAttack) this.GetComponentInChildren(typeof(ACAttack))) as ACAttack;
-        yield return new WaitForSeconds((float) 0.2);
-        this.m_PauseMenu = ((pauseMenu) GameObject.FindWithTag("level control").GetComponent(typeof(pauseMenu))) as pauseMenu;
+        this.m_Attack = this.GetComponentInChildren(typeof(ACAttack)) as ACAttack;
+        yield return new WaitForSeconds(0.2f);
+        this.m_PauseMenu = GameObject.FindWithTag("level control").GetComponent(typeof(pauseMenu)) as pauseMenu;
     }
     
     public virtual void Update()
@@ -53,7 +53,7 @@ public class ACPlayer : MonoBehaviour
         foreach (ContactPoint contact in contacts) {
             if (this.m_bCrashed)
                 break;
-            if ((bool) collision.rigidbody) {
+            if (collision.rigidbody) {
                 if (collision.relativeVelocity.sqrMagnitude > this.m_CrashVelocity * this.m_CrashVelocity && !this.m_Attack.HasCrashed()) {
                     ACEnemy enemy = (ACEnemy) collision.gameObject.GetComponentInChildren(typeof(ACEnemy));
                     if (enemy)
@@ -63,8 +63,8 @@ public class ACPlayer : MonoBehaviour
                     this.m_PauseMenu.OnPlayerDeath();
                 }
             } else {
-                float slopeThreshold = this.crashSlopeLimit / (float) 90;
-                slopeThreshold = (float) 1 - slopeThreshold;
+                float slopeThreshold = this.crashSlopeLimit / 90f;
+                slopeThreshold = 1f - slopeThreshold;
                 if (collision.relativeVelocity.sqrMagnitude > this.m_CrashVelocity * this.m_CrashVelocity) {
                     ContactPoint[] slopeContacts = collision.contacts;
                     foreach (ContactPoint slopeContact in slopeContacts)
@@ -112,8 +112,8 @@ public class ACPlayer : MonoBehaviour
             bikeBody.angularVelocity = angularVelocity;
             var ragdollBodies = ragdoll.GetComponentsInChildren(typeof(Rigidbody));
             foreach (Rigidbody body in ragdollBodies)
-                body.drag = (float) 1;
-            bikeBody.drag = (float) 1;
+                body.drag = 1f;
+            bikeBody.drag = 1f;
         } else
             print("Error could not find rigidbody in ragdoll or bike");
         SmoothFollowNew follow = (SmoothFollowNew) m_Camera.GetComponentInChildren(typeof(SmoothFollowNew));

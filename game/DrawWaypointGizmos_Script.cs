@@ -14,13 +14,8 @@ public class DrawWaypointGizmos_Script : MonoBehaviour
 	/// </summary>
 	public virtual void OnDrawGizmos()
 	{
-		object[] componentsInChildren = ((Component)this).gameObject.GetComponentsInChildren(typeof(Transform));
-		Transform t;
-		int i = 0;
-		Component[] array = (Component[])componentsInChildren;
-		for (int length = array.Length; i < length; i++)
+		foreach (Transform t in gameObject.GetComponentsInChildren(typeof(Transform)))
 		{
-			t = array[i] as Transform;
 			Gizmos.DrawSphere(t.position, 1f);
 		}
 	}

@@ -13,7 +13,7 @@ public class FuelCellGlowLookAt : MonoBehaviour
 	/// </summary>
 	public virtual void Update()
 	{
-		((Component)this).transform.LookAt(((Component)Camera.main).transform);
+		transform.LookAt(Camera.main.transform);
 	}
 
 	/// <summary>
@@ -21,12 +21,12 @@ public class FuelCellGlowLookAt : MonoBehaviour
 	/// </summary>
 	public virtual void OnBecameVisible()
 	{
-		((Behaviour)this).enabled = true;
+		enabled = true;
 	}
 
 	public virtual void OnBecameInvisible()
 	{
-		((Behaviour)this).enabled = false;
+		enabled = false;
 	}
 
 	public virtual void Main()

@@ -22,9 +22,9 @@ public class Globals : MonoBehaviour
 	/// </summary>
 	public static float getResolutionMultiplier()
 	{
-		float widthRatio = (float)Screen.width / (float)960;
-		float heightRatio = (float)Screen.height / (float)640;
-		return (!((double)widthRatio < (double)heightRatio)) ? heightRatio : widthRatio;
+		float widthRatio = Screen.width / 960f;
+		float heightRatio = Screen.height / 640f;
+		return (!(widthRatio < heightRatio)) ? heightRatio : widthRatio;
 	}
 
 	public static void initialiseMobclix()

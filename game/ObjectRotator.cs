@@ -13,7 +13,7 @@ public class ObjectRotator : MonoBehaviour
 	/// </summary>
 	public virtual void Update()
 	{
-		((Component)this).transform.Rotate(((float)0), 55f * Time.deltaTime, ((float)0));
+		transform.Rotate(0f, 55f * Time.deltaTime, 0f);
 	}
 
 	/// <summary>
@@ -21,12 +21,12 @@ public class ObjectRotator : MonoBehaviour
 	/// </summary>
 	public virtual void OnBecameVisible()
 	{
-		((Behaviour)this).enabled = true;
+		enabled = true;
 	}
 
 	public virtual void OnBecameInvisible()
 	{
-		((Behaviour)this).enabled = false;
+		enabled = false;
 	}
 
 	public virtual void Main()

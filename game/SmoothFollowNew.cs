@@ -58,7 +58,7 @@ public class SmoothFollowNew : MonoBehaviour
 	{
 		// An object tagged "Input" with an ACInput component must exist when Start runs, or this
 		// line throws.
-		input = ((ACInput)((GameObject)GameObject.FindWithTag("Input")).GetComponent(typeof(ACInput)));
+		input = (ACInput)GameObject.FindWithTag("Input").GetComponent(typeof(ACInput));
 		spawn = GameObject.FindWithTag("Respawn");
 		if (debugMode)
 		{
@@ -71,25 +71,25 @@ public class SmoothFollowNew : MonoBehaviour
 			carspawnPrefab = playerBikes[selectedCar - 1];
 		}
 		// Falls back to the first bike only when the chosen array slot is empty.
-		if ((UnityEngine.Object)carspawnPrefab == (UnityEngine.Object)null)
+		if (carspawnPrefab == null)
 		{
 			carspawnPrefab = playerBikes[0];
 		}
-		if ((UnityEngine.Object)spawn != (UnityEngine.Object)null)
+		if (spawn != null)
 		{
-			instanitedCar = (GameObject)Instantiate((UnityEngine.Object)carspawnPrefab, spawn.transform.position, spawn.transform.rotation);
+			instanitedCar = (GameObject)Instantiate(carspawnPrefab, spawn.transform.position, spawn.transform.rotation);
 			target = instanitedCar.transform;
 		}
 	}
 
 	public virtual void Update()
 	{
-		if ((UnityEngine.Object)spawn == (UnityEngine.Object)null)
+		if (spawn == null)
 		{
 			spawn = GameObject.FindWithTag("Respawn");
-			if ((UnityEngine.Object)spawn != (UnityEngine.Object)null)
+			if (spawn != null)
 			{
-				instanitedCar = (GameObject)Instantiate((UnityEngine.Object)carspawnPrefab, spawn.transform.position, spawn.transform.rotation);
+				instanitedCar = (GameObject)Instantiate(carspawnPrefab, spawn.transform.position, spawn.transform.rotation);
 				target = instanitedCar.transform;
 			}
 		}
@@ -97,47 +97,47 @@ public class SmoothFollowNew : MonoBehaviour
 		{
 			// Zoom moves in fixed per-frame steps, so its speed follows frame rate. Out by 0.04
 			// toward 15, back by 0.02 toward 10. The last step can end slightly past either bound.
-			if ((double)distance < 15.0)
+			if (distance < 15f)
 			{
 				distance += 0.04f;
 			}
 		}
-		else if ((double)distance > 10.0)
+		else if (distance > 10f)
 		{
-			distance += (float)-0.02f;
+			distance += -0.02f;
 		}
 	}
 
 	public virtual void LateUpdate()
 	{
-		if (!((UnityEngine.Object)target))
+		if (!target)
 		{
 			return;
 		}
 		float wantedRotationAngle = target.eulerAngles.y;
 		float wantedHeight = target.position.y + height;
-		float currentRotationAngle = ((Component)this).transform.eulerAngles.y;
+		float currentRotationAngle = transform.eulerAngles.y;
 		// LerpAngle takes the short way across 0/360. A damping of 3 at 60 fps closes about 5% of
 		// the gap each frame.
 		currentRotationAngle = Mathf.LerpAngle(currentRotationAngle, wantedRotationAngle, rotationDamping * Time.deltaTime);
 		// Only yaw is used, so the bike's pitch and roll never swing the camera around.
-		Quaternion currentRotation = Quaternion.Euler(((float)0), currentRotationAngle, ((float)0));
-		((Component)this).transform.position = target.position;
-		((Component)this).transform.position = ((Component)this).transform.position - currentRotation * new Vector3((float)0, (float)0, distance);
+		Quaternion currentRotation = Quaternion.Euler(0f, currentRotationAngle, 0f);
+		transform.position = target.position;
+		transform.position = transform.position - currentRotation * new Vector3(0f, 0f, distance);
 		float pitch = target.eulerAngles.x;
 		// eulerAngles.x is 0..360, so fold it into -180..180. 350 becomes -10, giving a
 		// pitchOffset of -1.
-		if ((double)pitch > 180.0)
+		if (pitch > 180f)
 		{
 			pitch -= 360f;
 		}
 		float pitchOffset = pitch / 10f;
 		float heightVelocity = default(float);
 		float currentHeight = Mathf.SmoothDamp(wantedHeight, wantedHeight + pitchOffset, ref heightVelocity, Time.deltaTime);
-		Vector3 position = ((Component)this).transform.position;
+		Vector3 position = transform.position;
 		position.y = currentHeight;
-		((Component)this).transform.position = position;
-		((Component)this).transform.LookAt(target);
+		transform.position = position;
+		transform.LookAt(target);
 		// Tilt is applied on device builds only and is skipped in the Windows and macOS editors.
 		if (!tiltCompensation || Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.OSXEditor)
 		{
@@ -148,21 +148,21 @@ public class SmoothFollowNew : MonoBehaviour
 			// Full horizontal input of 1 rolls the camera 90 degrees. This sets z after LookAt, so
 			// roll replaces any earlier value rather than adding to it.
 			float tilt = input.GetHorizontal() * 90f;
-			Quaternion rotation = ((Component)this).transform.rotation;
+			Quaternion rotation = transform.rotation;
 			Vector3 eulerAngles = rotation.eulerAngles;
 			eulerAngles.z = tilt;
 			rotation.eulerAngles = eulerAngles;
-			((Component)this).transform.rotation = rotation;
+			transform.rotation = rotation;
 		}
 		else
 		{
 			// Same roll as above with the sign flipped.
-			float tilt = (float)-1 * input.GetHorizontal() * 90f;
-			Quaternion rotation = ((Component)this).transform.rotation;
+			float tilt = -1f * input.GetHorizontal() * 90f;
+			Quaternion rotation = transform.rotation;
 			Vector3 eulerAngles = rotation.eulerAngles;
 			eulerAngles.z = tilt;
 			rotation.eulerAngles = eulerAngles;
-			((Component)this).transform.rotation = rotation;
+			transform.rotation = rotation;
 		}
 	}
 
