@@ -204,14 +204,7 @@ public class ACAttack : MonoBehaviour {
 	
 	public virtual bool  HasCrashed ()
 	{
-		bool b = m_bCrashed;
-
-		if (!b)
-		{
-			b = m_bRecovering;
-		}
-
-		return b;
+		return m_bCrashed || m_bRecovering;
 	}
 
 	public virtual void  Start ()
@@ -552,34 +545,7 @@ public class ACAttack : MonoBehaviour {
 
 	public virtual bool  InAction ()
 	{
-		bool b = isAttacking;
-
-		if (!b)
-		{
-			b = m_bIsAttackingRight;
-		}
-
-		if (!b)
-		{
-			b = m_bIsAttackingLeft;
-		}
-
-		if (!b)
-		{
-			b = m_bIsTricking;
-		}
-
-		if (!b)
-		{
-			b = animation.IsPlaying("mount-bike");
-		}
-
-		if (!b)
-		{
-			b = inNitro;
-		}
-
-		return b;
+		return isAttacking || m_bIsAttackingRight || m_bIsAttackingLeft || m_bIsTricking || animation.IsPlaying("mount-bike") || inNitro;
 	}
 
 	public virtual float  GetCrashTime ()
@@ -589,34 +555,7 @@ public class ACAttack : MonoBehaviour {
 
 	public virtual bool  CanTurn ()
 	{
-		bool b = !isAttacking;
-
-		if (b)
-		{
-			b = !m_bIsAttackingRight;
-		}
-
-		if (b)
-		{
-			b = !m_bIsAttackingLeft;
-		}
-
-		if (b)
-		{
-			b = !m_bIsTricking;
-		}
-
-		if (b)
-		{
-			b = !m_bIsHit;
-		}
-
-		if (b)
-		{
-			b = !inNitro;
-		}
-
-		return b;
+		return !isAttacking && !m_bIsAttackingRight && !m_bIsAttackingLeft && !m_bIsTricking && !m_bIsHit && !inNitro;
 	}
 
 	public virtual bool  IsTurning ()

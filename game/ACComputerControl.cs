@@ -187,16 +187,13 @@ public class ACComputerControl : MonoBehaviour
         // Set the drag coefficient up the max over (crashDragTime) + create a delay
         float curDrag = GetComponent<Rigidbody>().drag;
 
-        float timeScale = Time.deltaTime / crashDragTime;
-        float dragVel = timeScale;
+        float dragVel = Time.deltaTime / crashDragTime;
 
         GetComponent<Rigidbody>().drag = Mathf.Min(curDrag + dragVel, 1.0f);
     }
 
     public virtual void Update()
     {
-        bool dg = true;
-
         if (pauseMenuObject.IsActive()) return;
 
         // Leave the script if this isn't an active car
@@ -266,7 +263,7 @@ public class ACComputerControl : MonoBehaviour
 
         #region Ramming if Ramming Player
         if (isTargetingPlayer && !isCop)
-            if (playerVel < minimumTargetSpeed || (dg == isWithinClipDist && playerDist > (attackDist * attackDist)) || playerDist > 250000 || _playerCarScript.IsInNitro())
+            if (playerVel < minimumTargetSpeed || (isWithinClipDist && playerDist > (attackDist * attackDist)) || playerDist > 250000 || _playerCarScript.IsInNitro())
 			{
                 isTargetingPlayer = false;
                 isWithinClipDist = false;
@@ -437,8 +434,7 @@ public class ACComputerControl : MonoBehaviour
 
         Vector3 wayPoint = wayTrans.InverseTransformPoint(plrPos);
 
-        float new_float = Mathf.Abs(wayPoint.z);
-        return new_float;
+        return Mathf.Abs(wayPoint.z);
     }
 
     // return the player's distance normal from the prev waypoint's plane

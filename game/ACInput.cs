@@ -190,8 +190,8 @@ public class ACInput : MonoBehaviour
         this.acc = Vector3.Lerp(this.acc, Input.acceleration, 0.75f);
     }
 
-    public virtual bool IsWithinRect(Vector2 pos, Rect rec) => 0 !=
-        (pos.x > rec.xMin ? pos.x < rec.xMax ? pos.y > rec.yMin ? pos.y < rec.yMax ? 1 : 0 : 0 : 0 : 0);
+    public virtual bool IsWithinRect(Vector2 pos, Rect rec) =>
+        pos.x > rec.xMin && pos.x < rec.xMax && pos.y > rec.yMin && pos.y < rec.yMax;
 
     public virtual float GetHorizontal() => this.hori;
 
@@ -209,11 +209,10 @@ public class ACInput : MonoBehaviour
 
     public virtual bool GetPause()
     {
-        bool pressed = true;
-        return 0 != (Input.GetButtonDown("Pause") ? 1 : 0 != (!this.lastPause && this.pause == pressed ? 1 : 0) ? 1 : 0);
+        return Input.GetButtonDown("Pause") || (!this.lastPause && this.pause);
     }
 
-    public virtual bool GetRecover() => 0 != (Input.GetButtonDown("Remount") ? 1 : Input.acceleration.sqrMagnitude <= this.shakeMag * this.shakeMag ? 0 : 1);
+    public virtual bool GetRecover() => Input.GetButtonDown("Remount") || Input.acceleration.sqrMagnitude > this.shakeMag * this.shakeMag;
 
     public virtual void EnableTrickTex(bool en) => this.trickTexture.enabled = en;
 

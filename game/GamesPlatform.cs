@@ -1303,10 +1303,9 @@ public class GamesPlatform : P31RestKit
 		{
 			if( ht != null )
 			{
-				var balance = ht as Hashtable;
 				// UserId and AppUserBalanceDCv1 are top-level response keys, so the whole table
 				// maps onto the result class.
-				var valueResult = balance.toClass<GetAppUserBalanceResultDCv1>();	
+				var valueResult = ht.toClass<GetAppUserBalanceResultDCv1>();	
 			
 				if( completionHandler != null )
 					completionHandler( valueResult );
@@ -1331,12 +1330,11 @@ public class GamesPlatform : P31RestKit
 		{
 			if( ht != null )
 			{
-				var balance = ht as Hashtable;
 				// A response without LastBalanceChanges reports null, which the caller cannot tell
 				// apart from a failed request.
-				if( balance.ContainsKey( "LastBalanceChanges" ) )
+				if( ht.ContainsKey( "LastBalanceChanges" ) )
 				{
-					var valueResult = balance["LastBalanceChanges"] as ArrayList;
+					var valueResult = ht["LastBalanceChanges"] as ArrayList;
 					var changes = valueResult.toList<BalanceChangeDCv1>();
 					completionHandler( changes );
 				}

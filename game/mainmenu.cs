@@ -257,7 +257,6 @@ public class mainmenu : MonoBehaviour {
 		otherOptionsTexture.enabled = false;
 
 		foreach(Link l in links){
-			texture = null;
 			texture = l.guiTexture;
 
 			inset = texture.pixelInset;
@@ -541,19 +540,18 @@ public class mainmenu : MonoBehaviour {
 
 	public void OnGUI()
 	{
-		bool scroll = true;
 		GUI.skin = s1;
 
-		if(maindisplay == scroll){
+		if(maindisplay){
 		mainMenu();}
 
-		if(otherOptionsDisplay == scroll){
+		if(otherOptionsDisplay){
 		otherOptions();}
 
-		if(this.carselection == scroll){
+		if(this.carselection){
 		selection();}
 
-		if(levelselection == scroll){
+		if(levelselection){
 		levelsel();}
 
 		GUI.matrix = Matrix4x4.TRS(new Vector3(Screen.width/2-(140*GUIsF.x), GUIsF.y, 0), Quaternion.identity, GUIsF);
@@ -574,18 +572,16 @@ public class mainmenu : MonoBehaviour {
 
 	public void otherOptions()
 	{
-		bool scroll = true;
-
-		if(optiondisplay == scroll)
+		if(optiondisplay)
 		{
 			options();
 		}
 
-		else if(helpdisplay == scroll)
+		else if(helpdisplay)
 		{
 			help();
 		}
-		else if(creditsDisplay == scroll)
+		else if(creditsDisplay)
 		{
 			credits();
 		}

@@ -127,9 +127,8 @@ private  bool showAdsOnPause;
   }
 
   public  void OnGUI () {
-     var val = true;
       GUI.skin = s1;
-      if (display == val) {
+      if (display) {
 
           GUI.DrawTexture(new Rect(0,0,Screen.width, Screen.height), blackTexture);
 
