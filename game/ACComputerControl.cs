@@ -729,10 +729,10 @@ public class ACComputerControl : MonoBehaviour
 
         // Vector from the current waypoint to the position of the car
         int trackWay = GetTrackWaypoint();
-        int plrNextWay = GetTrackWaypoint() + 1;
-        if (plrNextWay >= waypoints.length) plrNextWay = 0;
+        int nextWay = GetTrackWaypoint() + 1;
+        if (nextWay >= waypoints.length) nextWay = 0;
 
-        Vector3 wayToNextWayVec = (waypoints[plrNextWay] as Transform).position - (waypoints[trackWay] as Transform).position;
+        Vector3 wayToNextWayVec = (waypoints[nextWay] as Transform).position - (waypoints[trackWay] as Transform).position;
         Vector3 wayToCarVec = transform.position - (waypoints[trackWay] as Transform).position;
 
         float retDot = Mathf.Round(Vector3.Dot(wayToCarVec, wayToNextWayVec));

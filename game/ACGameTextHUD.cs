@@ -5,8 +5,8 @@ using UnityEngine;
 public class ACGameTextHUD : MonoBehaviour {
 	public GUIStyle hudStyle;
 	 
-        private float nativeVertical  =960;
-        private float nativeHorizontal =640;
+        private float nativeHorizontal  =960;
+        private float nativeVertical =640;
      
         // Actual dimensions
         private float actualHorizontal;
@@ -25,7 +25,7 @@ public class ACGameTextHUD : MonoBehaviour {
 	 // Tries to create a Unity type matrix to use for automatic scaling.
         public virtual void InitializeScreenMatrix () {
                 actualHorizontal = Screen.width;
-                guiRatio = actualHorizontal / nativeVertical;
+                guiRatio = actualHorizontal / nativeHorizontal;
                 GUIsF = new Vector3 (guiRatio, guiRatio, 1); 
         }
  public virtual void Start () {

@@ -412,8 +412,8 @@ public class GamesPlatform : P31RestKit
 		public long userId;
 		
 		[P31DeserializeableFieldAttribute( "TimeStampUTC" )]
-		private string startTimeString;
-		public DateTime? timeStampUTC { get { return ValueConvertors.dateConvertor( startTimeString ); } set { startTimeString = ValueConvertors.toW3iJsonString( (DateTime)value ); } }
+		private string timeStampString;
+		public DateTime? timeStampUTC { get { return ValueConvertors.dateConvertor( timeStampString ); } set { timeStampString = ValueConvertors.toW3iJsonString( (DateTime)value ); } }
 		
 		[P31DeserializeableFieldAttribute( "LoginType" )]
 		private int loginType = (int)LoginType.HMAC;
@@ -464,8 +464,8 @@ public class GamesPlatform : P31RestKit
 		public decimal reportedBalance;
 		
 		[P31DeserializeableFieldAttribute( "UpdatedTimeUTC" )]
-		private string startTimeString;
-		public DateTime? updatedTimeUTC { get { return ValueConvertors.dateConvertor( startTimeString ); } set { startTimeString = ValueConvertors.toW3iJsonString( (DateTime)value ); } }
+		private string updatedTimeString;
+		public DateTime? updatedTimeUTC { get { return ValueConvertors.dateConvertor( updatedTimeString ); } set { updatedTimeString = ValueConvertors.toW3iJsonString( (DateTime)value ); } }
 
 		[P31DeserializeableFieldAttribute( "BalanceChangeDCv1", typeof( BalanceChangeDCv1 ), true )]
 		public List<BalanceChangeDCv1> balanceChangeList = new List<BalanceChangeDCv1>();
@@ -481,8 +481,8 @@ public class GamesPlatform : P31RestKit
 		public decimal currentBalance;
 		
 		[P31DeserializeableFieldAttribute( "ReportedUpdateTimeUTC" )]
-		private string startTimeString;
-		public DateTime? reportedUpdateTimeUTC { get { return ValueConvertors.dateConvertor( startTimeString ); } set { startTimeString = ValueConvertors.toW3iJsonString( (DateTime)value ); } }
+		private string reportedUpdateTimeString;
+		public DateTime? reportedUpdateTimeUTC { get { return ValueConvertors.dateConvertor( reportedUpdateTimeString ); } set { reportedUpdateTimeString = ValueConvertors.toW3iJsonString( (DateTime)value ); } }
 	}
 
 

@@ -34,7 +34,7 @@ public class SmoothFollowNew : MonoBehaviour
 
 	private GameObject carspawnPrefab;
 
-	private GameObject instanitedCar;
+	private GameObject instantiatedCar;
 
 	private GameObject spawn;
 
@@ -77,8 +77,8 @@ public class SmoothFollowNew : MonoBehaviour
 		}
 		if (spawn != null)
 		{
-			instanitedCar = (GameObject)Instantiate(carspawnPrefab, spawn.transform.position, spawn.transform.rotation);
-			target = instanitedCar.transform;
+			instantiatedCar = (GameObject)Instantiate(carspawnPrefab, spawn.transform.position, spawn.transform.rotation);
+			target = instantiatedCar.transform;
 		}
 	}
 
@@ -89,8 +89,8 @@ public class SmoothFollowNew : MonoBehaviour
 			spawn = GameObject.FindWithTag("Respawn");
 			if (spawn != null)
 			{
-				instanitedCar = (GameObject)Instantiate(carspawnPrefab, spawn.transform.position, spawn.transform.rotation);
-				target = instanitedCar.transform;
+				instantiatedCar = (GameObject)Instantiate(carspawnPrefab, spawn.transform.position, spawn.transform.rotation);
+				target = instantiatedCar.transform;
 			}
 		}
 		if (goCam)

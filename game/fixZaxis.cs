@@ -15,16 +15,16 @@ public class fixZaxis : MonoBehaviour {
 	    if(Mathf.DeltaAngle(rot, transform.eulerAngles.z)>10)
 	    {
 	        float newrot=rot+9;
-	        Vector3 quart=transform.eulerAngles;
-	        quart.z=newrot;
-	        transform.rotation=Quaternion.Euler(quart);
+	        Vector3 euler=transform.eulerAngles;
+	        euler.z=newrot;
+	        transform.rotation=Quaternion.Euler(euler);
 	    }
 	    if(Mathf.DeltaAngle(rot, transform.eulerAngles.z)<-10)
 	    {
 	        float newrott=rot-9;
-	        Vector3 quart2=transform.eulerAngles;
-	        quart2.z=newrott;
-	        transform.rotation=Quaternion.Euler(quart2);
+	        Vector3 euler2=transform.eulerAngles;
+	        euler2.z=newrott;
+	        transform.rotation=Quaternion.Euler(euler2);
 	    }
 
 	}

@@ -96,8 +96,8 @@ public class mainmenu : MonoBehaviour {
 	private Rect confirmLabelRect;
 	private Rect confirmButtonRect;
 
-	private float nativeVertical = 960;
-	private float nativeHorizontal = 640;
+	private float nativeHorizontal = 960;
+	private float nativeVertical = 640;
 	private float actualHorizontal;
 	private float guiRatio;
 	private Vector3 GUIsF = Vector3.zero;
@@ -112,7 +112,7 @@ public class mainmenu : MonoBehaviour {
 	public void InitializeScreenMatrix()
 	{
 		actualHorizontal = Screen.width;
-		guiRatio = actualHorizontal/nativeVertical;
+		guiRatio = actualHorizontal/nativeHorizontal;
 		GUIsF = new Vector3(guiRatio, guiRatio, 1);
 	}
 
@@ -683,8 +683,8 @@ public class mainmenu : MonoBehaviour {
 	{
 
 	//GUI MENU RECT FOR NEW GAME BUTTON
-	Rect playGamGUIrect = playGameTexture.GetScreenRect();
-	   if(GUI.Button(playGamGUIrect, playGameTexture.texture))
+	Rect playGameGUIrect = playGameTexture.GetScreenRect();
+	   if(GUI.Button(playGameGUIrect, playGameTexture.texture))
 	   {
 			this.carselection = true;
 			maindisplay = false;

@@ -56,9 +56,9 @@ private  Matrix4x4 screenMatrix;
 
 private  int loadLevel = -1;
 
-private  float nativeVertical = 960;
+private  float nativeHorizontal = 960;
 
-private  float nativeHorizontal = 640;
+private  float nativeVertical = 640;
 
 private  float actualHorizontal;
 
@@ -81,7 +81,7 @@ private  bool showAdsOnPause;
   
    public void InitializeScreenMatrix() {
          actualHorizontal = Screen.width;
-        guiRatio = actualHorizontal / nativeVertical;
+        guiRatio = actualHorizontal / nativeHorizontal;
         GUIsF = new Vector3(guiRatio,guiRatio,1f);
 	}
 

@@ -78,12 +78,12 @@ public class playerCheckpoints : MonoBehaviour {
 	//Projects the player's offset from the current checkpoint onto the direction to the next one
 	public float GetDot(){
 
-	    int val1=GetTrackCheckpoint();
-	    int val2=GetTrackCheckpoint()+1;
-	    if(val2>=m_Waypoints.length)
-	        val2=0;
-        Vector3 v=(m_Waypoints[val2] as Transform).position - (m_Waypoints[val1] as Transform).position;
-        Vector3 v2=transform.position - (m_Waypoints[val1] as Transform).position;
+	    int current=GetTrackCheckpoint();
+	    int next=GetTrackCheckpoint()+1;
+	    if(next>=m_Waypoints.length)
+	        next=0;
+        Vector3 v=(m_Waypoints[next] as Transform).position - (m_Waypoints[current] as Transform).position;
+        Vector3 v2=transform.position - (m_Waypoints[current] as Transform).position;
         // The direction is not normalised, so the result scales with the distance between the two
         // waypoints. After the last waypoint, the next one is index 0.
         return  Mathf.Round(Vector3.Dot(v2,v));
