@@ -128,7 +128,6 @@ public class ACComputerControl : MonoBehaviour
         //adjust the car body offset (to align with the wheels)
         SetupCenterOfMass();
 
-        //--- STEP 1 ---\\
         //look for the waypoints objects to follow upon initialisation
         GetWaypoints();
 

@@ -223,8 +223,8 @@ public class mainmenu : MonoBehaviour {
 	public void initGUIElements()
 	{
 		//Scale textures by whichever dimension is smallest in ratio with original size
-		float xRatio = Screen.width/960.0f;
-		float yRatio = Screen.height/640.0f;
+		float xRatio = Screen.width/nativeHorizontal;
+		float yRatio = Screen.height/nativeVertical;
 		float ratio = 0;
 		if(xRatio < yRatio) ratio = xRatio;
 		else ratio = yRatio;
@@ -516,8 +516,8 @@ public class mainmenu : MonoBehaviour {
 
 	public void setupGuiTexture(GUITexture texture)
 	{
-		float xRatio = Screen.width/960.0f;
-		float yRatio = Screen.height/640.0f;
+		float xRatio = Screen.width/nativeHorizontal;
+		float yRatio = Screen.height/nativeVertical;
 		float ratio = 0;
 		if(xRatio < yRatio) ratio = xRatio;
 		else ratio = yRatio;

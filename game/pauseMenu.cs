@@ -140,7 +140,7 @@ private  bool showAdsOnPause;
             }
             if(GUI.Button(new Rect(-200,300,200,200), mainMenuTexture.texture)) {
                 Time.timeScale = 1;
-                Time.fixedDeltaTime = 0.02f*Time.timeScale;
+                Time.fixedDeltaTime = physicsTimeStep*Time.timeScale;
                 loadLevel = 0;
                 Globals.hideAds();
             }
@@ -182,7 +182,7 @@ private  bool showAdsOnPause;
   
   public  void controls() {
          Time.timeScale = 0; 
-		 Time.fixedDeltaTime = 0.02f*Time.timeScale;
+		 Time.fixedDeltaTime = physicsTimeStep*Time.timeScale;
         GUI.DrawTexture(new Rect(0,0,Screen.width, Screen.height), blackTexture);
 
        
@@ -218,7 +218,7 @@ private  bool showAdsOnPause;
 
   public  void GameOver () {
     Time.timeScale = 0.05f;
-      Time.fixedDeltaTime = 0.02f*Time.timeScale;
+      Time.fixedDeltaTime = physicsTimeStep*Time.timeScale;
   
       GUI.DrawTexture(new Rect(0,0,Screen.width, Screen.height), blackTexture);
 
@@ -236,7 +236,7 @@ private  bool showAdsOnPause;
     
     if(GUI.Button(new Rect(-200,300,200,200), mainMenuTexture.texture)){
       Time.timeScale = 1;
-      Time.fixedDeltaTime = 0.02f*Time.timeScale;
+      Time.fixedDeltaTime = physicsTimeStep*Time.timeScale;
       loadLevel = 0;
       Globals.hideAds();
     }
@@ -246,7 +246,7 @@ resumeFrame.y = Screen.height - resumeFrame.y - resumeFrame.height;
     
     if(GUI.Button(new Rect(242,300,200,200), restartGameTexture.texture)){
       Time.timeScale = 1;
-      Time.fixedDeltaTime = 0.02f*Time.timeScale;
+      Time.fixedDeltaTime = physicsTimeStep*Time.timeScale;
       loadLevel = Application.loadedLevel;
       Globals.hideAds();
     }
@@ -281,7 +281,7 @@ resumeFrame.y = Screen.height - resumeFrame.y - resumeFrame.height;
 
   public  void raceOver () {
 		Time.timeScale = 0.05f;
-        Time.fixedDeltaTime = 0.02f*Time.timeScale;
+        Time.fixedDeltaTime = physicsTimeStep*Time.timeScale;
       GUI.DrawTexture(new Rect(0,0,Screen.width, Screen.height), blackTexture);
        GUI.matrix = Matrix4x4.TRS(new Vector3(Screen.width/2 - 140 * GUIsF.x, GUIsF.y, 0), Quaternion.identity, GUIsF);
 
@@ -321,7 +321,7 @@ resumeFrame.y = Screen.height - resumeFrame.y - resumeFrame.height;
     
     if(GUI.Button(new Rect(21,300,200,200), mainMenuTexture.texture)){
         Time.timeScale = 1;
-        Time.fixedDeltaTime = 0.02f*Time.timeScale;
+        Time.fixedDeltaTime = physicsTimeStep*Time.timeScale;
         loadLevel = 0;
     
     }
